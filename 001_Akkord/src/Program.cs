@@ -1,0 +1,42 @@
+namespace Akkord
+{
+    using System;
+    using System.Runtime.InteropServices;
+    using System.Windows.Forms;
+
+    internal static class Program
+    {
+        [DllImport("user32.dll", CharSet=CharSet.Auto)]
+        public static extern uint MessageBox(IntPtr hWnd, String text, String caption, uint type);
+
+        private static void Main(string[] args)
+        {
+           
+            try
+            {
+                // At least one argument is required; the message box reports the exception
+                // otherwise.
+                if (args.Length == 0)
+                    throw new Exception("no parameters found.");
+
+                // Joins every argument with spaces into args[0], so a value containing spaces may
+                // be passed unquoted.
+                for (int a=1 ; a<args.Length ; a++)
+                    args[0] += (" " + args[a]);
+
+                using (Akkord game = new Akkord(args[0]))
+                {
+                    game.Run();
+
+                }
+            }
+            catch (Exception e)
+            {
+                Cursor.Current = Cursors.Arrow;   
+                // Type 0x01 shows OK and Cancel buttons; the full exception text, including the
+                // stack trace, appears.
+                MessageBox((IntPtr)0, e.ToString(), "An Error Occured!", 0x01);
+            }   
+        }
+    }
+}
