@@ -6,7 +6,6 @@ using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
-using System.Windows.Forms;
 using garralor;
 using Keys = Microsoft.Xna.Framework.Input.Keys;
 using ButtonState = Microsoft.Xna.Framework.Input.ButtonState;
@@ -284,7 +283,7 @@ namespace Akkord
                 sizeF = 0.7f;
             }
             akkord.IsMouseVisible = true;
-            Cursor.Current = Cursors.WaitCursor;
+            Mouse.SetCursor(MouseCursor.Wait);
             if (BInstrunochmal)
             {
                 // The buttons sit symmetrically around the screen centre with a yScal(20) gap each
@@ -324,7 +323,7 @@ namespace Akkord
                 // touch position.
                 Mouse.SetPosition(0, 0);
             }
-            Cursor.Current = Cursors.Arrow;
+            Mouse.SetCursor(MouseCursor.Arrow);
         }
         #endregion
         #region Update and Draw
@@ -608,7 +607,7 @@ namespace Akkord
             {
                 weiter.Dispose();
             }
-            Cursor.Current = Cursors.WaitCursor;
+            Mouse.SetCursor(MouseCursor.Wait);
         }
 		public void Dispose()
 		{

@@ -367,7 +367,7 @@ namespace Akkord
             // Mauszeiger setzen
             if (istouch)
                 Mouse.SetPosition(0, 0);
-            System.Windows.Forms.Cursor.Current = System.Windows.Forms.Cursors.Arrow;
+            Mouse.SetCursor(MouseCursor.Arrow);
         }
 		
 		public EGameState Update(GameTime gameTime)
@@ -929,7 +929,7 @@ namespace Akkord
             speedup.Dispose();
             speeddown.Dispose();
             sortout.Dispose();
-            System.Windows.Forms.Cursor.Current = System.Windows.Forms.Cursors.Arrow;
+            Mouse.SetCursor(MouseCursor.Arrow);
         }
 
         public void Dispose()

@@ -7,7 +7,6 @@ namespace Akkord
     using Microsoft.Xna.Framework.Input;
     using System;
     using SizeF = System.Drawing.SizeF;
-    using System.Windows.Forms;
 
 	/// <summary>
 	/// Opening screen state: steps one line of sample text, or a texture region for Asian scripts,
@@ -149,7 +148,7 @@ namespace Akkord
         {
             // The wait cursor stays up while components are cleared; the error handler in Main
             // resets it to the arrow.
-            Cursor.Current = Cursors.WaitCursor;
+            Mouse.SetCursor(MouseCursor.Wait);
             akkord.Components.Clear();
         }
         public void Dispose() { }

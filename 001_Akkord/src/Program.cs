@@ -2,7 +2,7 @@ namespace Akkord
 {
     using System;
     using System.Runtime.InteropServices;
-    using System.Windows.Forms;
+    using Microsoft.Xna.Framework.Input;
 
     internal static class Program
     {
@@ -32,7 +32,7 @@ namespace Akkord
             }
             catch (Exception e)
             {
-                Cursor.Current = Cursors.Arrow;   
+                Mouse.SetCursor(MouseCursor.Arrow);   
                 // Type 0x01 shows OK and Cancel buttons; the full exception text, including the
                 // stack trace, appears.
                 MessageBox((IntPtr)0, e.ToString(), "An Error Occured!", 0x01);

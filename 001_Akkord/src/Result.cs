@@ -6,7 +6,6 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using System.IO;
 using System.Text;
-using System.Windows.Forms;
 
 namespace Akkord
 {
@@ -227,7 +226,7 @@ namespace Akkord
         public void Initialize(bool abbruch)
         {
             // The cursor is shown again here, presumably because an earlier state hid it.
-            Cursor.Show();
+            Mouse.SetCursor(MouseCursor.Arrow);
             abgebrochen = abbruch;
             if (abgebrochen)
                 WriteRdatCancel();

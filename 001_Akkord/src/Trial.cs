@@ -3,7 +3,6 @@ namespace Akkord
     using System;
     using System.IO;
     using System.Runtime.InteropServices;
-    using System.Windows.Forms;
     using garralor;
     using Microsoft.Win32;
     using Microsoft.Xna.Framework;
@@ -265,7 +264,7 @@ namespace Akkord
             this.ProbelaufButtongeladen = false;
             this.askvariante = askvariante;
             akkord.IsMouseVisible = true;
-            Cursor.Current = Cursors.WaitCursor;
+            Mouse.SetCursor(MouseCursor.Wait);
             this.probe = probeoffer;
             this.bCanceled = false;
             this.gedrueckt = false;
@@ -437,7 +436,7 @@ namespace Akkord
             if (this.istouch)
             {
                 Mouse.SetPosition(0, 0);
-                Cursor.Hide();
+                akkord.IsMouseVisible = false;
             }
         }
 
@@ -454,7 +453,7 @@ namespace Akkord
                     this.Variante[i].Visible = true;
                 }
 
-                Cursor.Current = Cursors.Arrow;
+                Mouse.SetCursor(MouseCursor.Arrow);
                 this.trialState = TrialState.ask_Variante;
             }
             else if (!this.askvariante && !this.ProbelaufButtongeladen)
@@ -475,7 +474,7 @@ namespace Akkord
                     this.weiter.Visible = true;
                 }
 
-                Cursor.Current = Cursors.Arrow;
+                Mouse.SetCursor(MouseCursor.Arrow);
                 this.trialState = TrialState.ask_Probelauf;
             }
 
@@ -672,7 +671,7 @@ namespace Akkord
                             this.Variante[i].Frame = true;
                             this.Variante[i].Pressed = true;
                             Akkord.TrialVariante = i;
-                            Cursor.Current = Cursors.WaitCursor;
+                            Mouse.SetCursor(MouseCursor.Wait);
                             // A letter key only leaves variant selection if a frame has been drawn
                             // since the last decision. Otherwise the key is noted (TrialVariante,
                             // frame), but askvariante stays true, and the next held-key frame
@@ -696,7 +695,7 @@ namespace Akkord
                         this.ok.Frame = true;
                         this.cancel.Frame = false;
                         this.mitProbelauf = true;
-                        Cursor.Current = Cursors.WaitCursor;
+                        Mouse.SetCursor(MouseCursor.Wait);
                         this.neugezeichnet = false;
                         this.currentGameState = EGameState.Intro;
                     }
@@ -707,7 +706,7 @@ namespace Akkord
                         this.ok.Frame = false;
                         this.cancel.Frame = true;
                         this.mitProbelauf = false;
-                        Cursor.Current = Cursors.WaitCursor;
+                        Mouse.SetCursor(MouseCursor.Wait);
                         this.neugezeichnet = false;
                         this.currentGameState = EGameState.Game;
                     }
@@ -729,7 +728,7 @@ namespace Akkord
                             }
                         }
 
-                        Cursor.Current = Cursors.WaitCursor;
+                        Mouse.SetCursor(MouseCursor.Wait);
                         this.askvariante = false;
                     }
                 }
@@ -757,7 +756,7 @@ namespace Akkord
                             this.ok.Frame = true;
                             this.cancel.Frame = false;
                             this.mitProbelauf = true;
-                            Cursor.Current = Cursors.WaitCursor;
+                            Mouse.SetCursor(MouseCursor.Wait);
                             this.neugezeichnet = false;
                             this.currentGameState = EGameState.Intro;
                         }
@@ -768,14 +767,14 @@ namespace Akkord
                             this.ok.Frame = false;
                             this.cancel.Frame = true;
                             this.mitProbelauf = false;
-                            Cursor.Current = Cursors.WaitCursor;
+                            Mouse.SetCursor(MouseCursor.Wait);
                             this.neugezeichnet = false;
                             this.currentGameState = EGameState.Game;
                         }
                         else if (!this.probe)
                         {
                             this.mitProbelauf = false;
-                            Cursor.Current = Cursors.WaitCursor;
+                            Mouse.SetCursor(MouseCursor.Wait);
                             if (this.songfound)
                             {
                                 MediaPlayer.Stop();
@@ -816,7 +815,7 @@ namespace Akkord
                 {
                     this.cancelbutton.Pressed = true;
                     this.bCanceled = true;
-                    Cursor.Current = Cursors.WaitCursor;
+                    Mouse.SetCursor(MouseCursor.Wait);
                     if (this.songfound)
                     {
                         MediaPlayer.Stop();
@@ -858,7 +857,7 @@ namespace Akkord
                     this.ok.Frame = true;
                     this.cancel.Frame = false;
                     this.mitProbelauf = true;
-                    Cursor.Current = Cursors.WaitCursor;
+                    Mouse.SetCursor(MouseCursor.Wait);
                     this.neugezeichnet = false;
                     this.currentGameState = EGameState.Intro;
                 }
@@ -869,7 +868,7 @@ namespace Akkord
                     this.cancel.Frame = true;
                     this.ok.Frame = false;
                     this.mitProbelauf = false;
-                    Cursor.Current = Cursors.WaitCursor;
+                    Mouse.SetCursor(MouseCursor.Wait);
                     this.neugezeichnet = false;
                     if (this.songfound)
                     {
@@ -882,7 +881,7 @@ namespace Akkord
                 {
                     this.mitProbelauf = false;
                     this.weiter.Frame = true;
-                    Cursor.Current = Cursors.WaitCursor;
+                    Mouse.SetCursor(MouseCursor.Wait);
                     if (this.songfound)
                     {
                         MediaPlayer.Stop();
@@ -904,7 +903,7 @@ namespace Akkord
 
                         this.Variante[i].Frame = true;
                         Akkord.TrialVariante = i;
-                        Cursor.Current = Cursors.WaitCursor;
+                        Mouse.SetCursor(MouseCursor.Wait);
                         this.askvariante = false;
                         return EGameState.Trial;
                     }
@@ -1113,7 +1112,7 @@ namespace Akkord
             }
 
             akkord.IsMouseVisible = false;
-            Cursor.Current = Cursors.WaitCursor;
+            Mouse.SetCursor(MouseCursor.Wait);
         }
 
         public void Dispose()

@@ -5,7 +5,6 @@ using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
-using garralor.Cognitive;
 using garralor;
 
 #endregion
@@ -124,7 +123,7 @@ namespace SpringBall
             size1 = (int)System.Math.Max(font.MeasureString(strnochmal).X + 10, font.MeasureString(strstarteUeb).X + 10);
             size2 = (int)System.Math.Max(font.MeasureString(strnochmal).Y + 20, font.MeasureString(strstarteUeb).Y + 20);
             ball.IsMouseVisible = true;
-            System.Windows.Forms.Cursor.Current = System.Windows.Forms.Cursors.WaitCursor;
+            Mouse.SetCursor(MouseCursor.Wait);
             if (language == "es")
             {
                 sizeF = .7f;
@@ -161,7 +160,7 @@ namespace SpringBall
             {
                 ball.Components.Add(weiter);
             }
-            System.Windows.Forms.Cursor.Current = System.Windows.Forms.Cursors.Arrow;
+            Mouse.SetCursor(MouseCursor.Arrow);
             // On touch screens the pointer is moved to (0,0), which Update treats as "no touch",
             // so a stale position cannot count as a tap on a button.
             if (istouch)

@@ -5,7 +5,6 @@ using System;
 using System.IO;
 using System.Text;
 using System.Globalization;
-using System.Windows.Forms;
 
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
@@ -14,8 +13,6 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
 using garralor;
-using garralor.Game;
-using garralor.Cognitive;
 
 #endregion
 
@@ -132,7 +129,7 @@ namespace SpringBall
         /// </summary>
         public void Initialize(bool abbruch)
         {
-            Cursor.Show();
+            Mouse.SetCursor(MouseCursor.Arrow);
             abgebrochen = abbruch;
             if (abgebrochen)
             { WriteRdatCancel(); }

@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Runtime.InteropServices;
-using System.Windows.Forms;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
@@ -343,7 +342,7 @@ namespace SpringBall
         public void Initialize(Ball ball, bool probeoffer)
         {
             ball.IsMouseVisible = true;
-            Cursor.Current = Cursors.WaitCursor;
+            Mouse.SetCursor(MouseCursor.Wait);
             currentGameState = EGameState.Trial;
             probe = probeoffer;
             bCanceled = false;
@@ -450,7 +449,7 @@ namespace SpringBall
                 // On touch devices the pointer is parked at the origin, which Update treats as no
                 // touch.
                 Mouse.SetPosition(0, 0);
-                Cursor.Hide();
+                ball.IsMouseVisible = false;
             }
         }
 
@@ -721,7 +720,7 @@ namespace SpringBall
                     Vector2.Zero, (graphics.GraphicsDevice.DisplayMode.Width / (LizenzTextSize.Width)), SpriteEffects.None, 0.0f);
             }
             spriteBatch.End();
-            Cursor.Current = Cursors.Arrow;
+            Mouse.SetCursor(MouseCursor.Arrow);
             // Marks that a frame has been drawn; Update relies on this before leaving the screen.
             neugezeichnet = true;
         }

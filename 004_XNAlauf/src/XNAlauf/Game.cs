@@ -4,7 +4,6 @@ using System.Runtime.InteropServices;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
-using System.Windows.Forms;
 using garralor;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Audio;
@@ -363,11 +362,11 @@ namespace XNAlauf
             if (istouch)
             {
                 Mouse.SetPosition(0, 0);
-                Cursor.Hide();
+                lauf.IsMouseVisible = false;
             }
             else
             {
-                Cursor.Current = System.Windows.Forms.Cursors.Arrow;
+                Mouse.SetCursor(MouseCursor.Arrow);
             }
             ersteFrageInit();
         }
@@ -1129,7 +1128,7 @@ namespace XNAlauf
         {
             lauf.Components.Clear();
             if (BAbbruchbutton) cancelbutton.Dispose();
-            Cursor.Current = System.Windows.Forms.Cursors.Arrow;
+            Mouse.SetCursor(MouseCursor.Arrow);
         }
 
         public void Dispose()

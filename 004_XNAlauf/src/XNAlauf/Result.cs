@@ -118,7 +118,7 @@ namespace XNAlauf
         /// </summary>
         public void Initialize(bool abbruch)
         {
-            System.Windows.Forms.Cursor.Show();
+            Mouse.SetCursor(MouseCursor.Arrow);
             abgebrochen = abbruch;
             if( abgebrochen ) WriteRdatCancel(); else WriteRdatOK();
             return;

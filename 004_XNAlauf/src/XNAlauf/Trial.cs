@@ -7,7 +7,6 @@ using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
 using garralor;
 using System.Runtime.InteropServices;
-using System.Windows.Forms;
 using SizeF = System.Drawing.SizeF;
 using Keys = Microsoft.Xna.Framework.Input.Keys;
 using ButtonState = Microsoft.Xna.Framework.Input.ButtonState;
@@ -121,7 +120,7 @@ namespace XNAlauf {
             this.askvariante = askvariante;
 
             lauf.IsMouseVisible = true;
-            Cursor.Current = Cursors.WaitCursor;
+            Mouse.SetCursor(MouseCursor.Wait);
             this.bCanceled = false;
             this.neugezeichnet = true;
             this.spoken = lauf.SpeakInstru;
@@ -205,13 +204,13 @@ namespace XNAlauf {
             // cannot hit a button.
             if (this.istouch) {
                 Mouse.SetPosition(0, 0);
-                System.Windows.Forms.Cursor.Hide();
+                lauf.IsMouseVisible = false;
             }
         }
 
         public EGameState Update(GameTime gameTime) {
 
-            System.Windows.Forms.Cursor.Current = Cursors.Arrow;
+            Mouse.SetCursor(MouseCursor.Arrow);
             
             //Zeichne Variantenbuttons oder Weiter-Button
             if (this.askvariante) {
@@ -339,7 +338,7 @@ namespace XNAlauf {
                             this.Variante[f].Frame = true;
                             this.Variante[f].Pressed = true;
                             Lauf.TrialVariante = f;
-                            Cursor.Current = Cursors.WaitCursor;
+                            Mouse.SetCursor(MouseCursor.Wait);
                             // Selection only marks the new state; the switch happens after the
                             // next Draw sets neugezeichnet, so the pressed button is shown once
                             // first.
@@ -368,7 +367,7 @@ namespace XNAlauf {
                         this.Variante[Lauf.TrialVariante].Frame = true;
                         this.Variante[Lauf.TrialVariante].Pressed = true;
                      
-                        Cursor.Current = Cursors.WaitCursor;
+                        Mouse.SetCursor(MouseCursor.Wait);
                         this.neugezeichnet = false;
                         if (this.songfound) {
                             MediaPlayer.Stop();
@@ -390,7 +389,7 @@ namespace XNAlauf {
                         keystate.IsKeyDown(Keys.Add) ||
                         keystate.IsKeyDown(Keys.OemBackslash)) {
 
-                        Cursor.Current = Cursors.WaitCursor;
+                        Mouse.SetCursor(MouseCursor.Wait);
                         if (this.songfound) {
                             MediaPlayer.Stop();
                         }
@@ -419,7 +418,7 @@ namespace XNAlauf {
                     if (clicked) {
                         this.cancelbutton.Pressed = true;
                         this.bCanceled = true;
-                        Cursor.Current = Cursors.WaitCursor;
+                        Mouse.SetCursor(MouseCursor.Wait);
                         if (this.songfound) {
                             MediaPlayer.Stop();
                         }
@@ -473,7 +472,7 @@ namespace XNAlauf {
                             this.Variante[f].Frame = true;
                             this.Variante[f].Pressed = true;
                             Lauf.TrialVariante = f;
-                            Cursor.Current = Cursors.WaitCursor;
+                            Mouse.SetCursor(MouseCursor.Wait);
                             this.neugezeichnet = false;
                             if (this.songfound) {
                                 MediaPlayer.Stop();
@@ -487,7 +486,7 @@ namespace XNAlauf {
                 if (this.weiter.rect.Contains(new Point(mouse_x, mouse_y))) {
                     if (this.clicked) {
                         this.weiter.Frame = true;
-                        Cursor.Current = Cursors.WaitCursor;
+                        Mouse.SetCursor(MouseCursor.Wait);
                         this.neugezeichnet = false;
                         if (this.songfound) {
                             MediaPlayer.Stop();
@@ -582,7 +581,7 @@ namespace XNAlauf {
             }
 
             lauf.IsMouseVisible = false;
-            Cursor.Current = Cursors.WaitCursor;
+            Mouse.SetCursor(MouseCursor.Wait);
         }
         
         public void Dispose() {
