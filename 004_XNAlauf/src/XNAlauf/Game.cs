@@ -582,8 +582,8 @@ namespace XNAlauf
                     else
                     {
                         Anweisung = csaTxt[2].Replace(@"/", ((int)benoetigt).ToString());
-                        vn = 0;
                         if (!weiter.Visible) { Berechnung(false); }
+                        vn = 0;
                         weiter.Visible = true;
                     }
                 }
@@ -607,8 +607,8 @@ namespace XNAlauf
                     else
                     {
                         Anweisung = csaTxt[2].Replace(@"/", ((int)benoetigt).ToString());
-                        vn = 0;
                         if (!weiter.Visible) { Berechnung(false); }
+                        vn = 0;
                         weiter.Visible = true;
                     }
                 }
@@ -742,6 +742,7 @@ namespace XNAlauf
                                 richtigeAntwort = true;
                                 if (soundon) { tusch.Play(); };
                                 Anweisung = csaTxt[2].Replace(@"/", ((int)benoetigt).ToString());
+                                break;
                             }
                         }
 
@@ -1144,7 +1145,7 @@ namespace XNAlauf
             font = content.Load<SpriteFont>(ContentsubDir + "SpriteFont1");
 
             anweisungfont = content.Load<SpriteFont>(ContentsubDir + "SpriteFont2");
-            buttonfont = content.Load<SpriteFont>(ContentsubDir + "Buttonfont");
+            buttonfont = content.Load<SpriteFont>(ContentsubDir + "ButtonFont");
             if (soundon)
             {
                 tusch = content.Load<SoundEffect>(ContentsubDir + "tusch");

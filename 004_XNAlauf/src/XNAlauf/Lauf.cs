@@ -342,7 +342,7 @@ namespace XNAlauf
             // csaPath[15] holds the language code; strInn, the folder of the Edatei and list
             // files, is built from csaPath[1] plus that code.
             language = csaPath[15].ToLower();
-            strInn = csaPath[1] + language + "\\";
+            strInn = csaPath[1] + language + System.IO.Path.DirectorySeparatorChar;
 
             //nach EFile-Prefixen mit *.TXT und ohne *_uni.txt suchen und Codepage eintragen.
             isUnicode = testUnicode();

@@ -145,7 +145,7 @@ namespace XNAlauf {
 
             // The path is built before the fallback below rewrites pathtoinstruwav, so songfound
             // reflects the requested language; LoadContent later loads whatever name remains.
-            this.pathtosong = "Content\\" + this.ContentsubDir + this.pathtoinstruwav + ".wma";
+            this.pathtosong = System.IO.Path.Combine(AppContext.BaseDirectory, lauf.Content.RootDirectory, this.ContentsubDir.Replace('\\', System.IO.Path.DirectorySeparatorChar) + this.pathtoinstruwav + ".xnb");
             this.songfound = System.IO.File.Exists(this.pathtosong);
             // When the file is missing, the speaker button is created disabled and every
             // MediaPlayer call below is skipped.
@@ -187,8 +187,7 @@ namespace XNAlauf {
 
             lauf.Components.Add(this.cpline);
             lauf.Components.Add(this.logo);
-            // speak is only created when spoken is set, so otherwise a null is added here.
-            lauf.Components.Add(this.speak);
+            if (this.spoken) lauf.Components.Add(this.speak);
             lauf.Components.Add(this.weiter);
             // Buttons start hidden; Update decides each frame whether the variants or the continue
             // button are shown.
@@ -565,6 +564,7 @@ namespace XNAlauf {
         }
 
         public void Unload(Lauf lauf) {
+            lauf.Components.Clear();
             this.logo.Dispose();
             this.cpline.Dispose();
             if (this.BAbbruchbutton) {
