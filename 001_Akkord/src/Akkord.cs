@@ -336,8 +336,8 @@ namespace Akkord
 
             // This takes up to two characters after "prod" and drops a trailing dot. For example,
             // "prod7.bmp" gives "7" and "Prod12.bmp" gives "12". The index is taken on the
-            // original string and applied to the lowercased one, which gives the same positions.
-            game.ProduktBMP = strBmp.ToLower().Substring(strBmp.IndexOf("prod") + 4, 2).TrimEnd('.');
+            // lowercased string.
+            game.ProduktBMP = strBmp.ToLower().Substring(strBmp.ToLower().IndexOf("prod") + 4, 2).TrimEnd('.');
 
             
         }
@@ -372,7 +372,7 @@ namespace Akkord
                 MessageBox((IntPtr)0, "Variante mit Bitmaps existiert nicht.", "Akkord", 0);
                 readResults();
                 bCancel = true;
-                gameState = EGameState.Result;
+                GameState = EGameState.Result;
                 return;
             }
 

@@ -436,18 +436,17 @@ namespace Akkord
             }
             for (int i = 0; i < pressedKeys.Length; ++i)
             {
-                // Shift with the Tempo key lowers the value of increaseSpeed and highlights
-                // speeddown, while the key alone calls decreaseSpeed and highlights speedup. The
-                // button shown and the action are crossed over, so change the two together.
+                // Shift with the Tempo key calls increaseSpeed and highlights speedup, while the
+                // key alone calls decreaseSpeed and highlights speeddown.
                 if (cf.CheckButtonText(StrTempo.Trim(), pressedKeys[i]) && shiftpressed == true && tempoPressed == false)
                 {
-                    speeddown.Pressed = true;
+                    speedup.Pressed = true;
                     tempoPressed = true;
                     increaseSpeed();
                 }
                 else if (cf.CheckButtonText(StrTempo.Trim(), pressedKeys[i]) && shiftpressed == false && tempoPressed == false)
                 {
-                    speedup.Pressed = true;
+                    speeddown.Pressed = true;
                     tempoPressed = true;
                     decreaseSpeed();
                 }
@@ -814,8 +813,8 @@ namespace Akkord
                 spriteBatch.Draw(strStueckproduziertTexture, new Vector2(xScal(423), yScal(270)),
                     new Rectangle(0, 0, (int)strStueckproduziertTextSize.Width, (int)strStueckproduziertTextSize.Height), new Color(pal[1]), 0f,
                     Vector2.Zero, yScaleFloat(skalierung), SpriteEffects.None, 1f);
-                spriteBatch.Draw(strAussortierenTexture, new Vector2(xScal(423), yScal(270 + 16)),
-                    new Rectangle(0, 0, (int)strAussortierenTextSize.Width, (int)strAussortierenTextSize.Height), new Color(pal[1]), 0f,
+                spriteBatch.Draw(strAussoriertTexture, new Vector2(xScal(423), yScal(270 + 16)),
+                    new Rectangle(0, 0, (int)strAussortiertTextSize.Width, (int)strAussortiertTextSize.Height), new Color(pal[1]), 0f,
                     Vector2.Zero, yScaleFloat(skalierung), SpriteEffects.None, 1f);
                 spriteBatch.Draw(strfaelschlichTexture, new Vector2(xScal(423), yScal(270 + 32)),
                     new Rectangle(0, 0, (int)strfaelschlichTextSize.Width, (int)strfaelschlichTextSize.Height), new Color(pal[1]), 0f,
@@ -941,7 +940,7 @@ namespace Akkord
             this.graphicsdevice = graphicsdevice;
             spriteBatch = new SpriteBatch(this.graphicsdevice);
             font = content.Load<SpriteFont>(ContentsubDir + "SpriteFont2");
-            buttonfont = content.Load<SpriteFont>(ContentsubDir + "Buttonfont");
+            buttonfont = content.Load<SpriteFont>(ContentsubDir + "ButtonFont");
             displayfont = content.Load<SpriteFont>(ContentsubDir + "DisplayFont");
             aussortTexture = content.Load<Texture2D>(ContentsubDir + "aussortrect");
             rolleTexture = content.Load<Texture2D>(ContentsubDir + "rolle");

@@ -11,6 +11,7 @@ namespace Akkord
 
         private static void Main(string[] args)
         {
+            System.Text.Encoding.RegisterProvider(System.Text.CodePagesEncodingProvider.Instance);
            
             try
             {

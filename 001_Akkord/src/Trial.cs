@@ -306,11 +306,11 @@ namespace Akkord
                 speakerVypos = this.yScal(115);
             }
 
-            // The audio file name is built as "Content\\" + subdir + name + ".wma". If it is
+            // The audio file is Content/ + subdir + name + ".ogg" beside the program. If it is
             // missing, the name is cut to its first five characters plus "DE", so LoadContent
             // loads that sound instead and the speaker button is disabled. Names shorter than five
             // characters throw here.
-            this.pathtosong = "Content\\" + this.ContentsubDir + this.pathtoinstruwav + ".wma";
+            this.pathtosong = Path.Combine(AppContext.BaseDirectory, "Content", this.ContentsubDir + this.pathtoinstruwav + ".ogg");
             this.songfound = System.IO.File.Exists(this.pathtosong);
             if (!this.songfound)
             {
@@ -411,9 +411,8 @@ namespace Akkord
             this.yesclicked = this.ok.Frame;
             akkord.Components.Add(this.cpline);
             akkord.Components.Add(this.logo);
-            // speak is added even when it was never created (spoken false), so a null component is
-            // added.
-            akkord.Components.Add(this.speak);
+            // speak exists only when spoken is set.
+            if (this.spoken) akkord.Components.Add(this.speak);
             akkord.Components.Add(this.ok);
             akkord.Components.Add(this.cancel);
             akkord.Components.Add(this.weiter);
