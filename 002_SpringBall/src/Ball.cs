@@ -240,7 +240,7 @@ namespace SpringBall
             isTouch = cf.fnisbit(tavs, 2);
             language = (csaPath[15]).ToLower();
             // main.ezw
-            strInn = csaPath[1] + language + "\\";
+            strInn = csaPath[1] + language + System.IO.Path.DirectorySeparatorChar;
             // If the file is missing or in the wrong encoding, this throws, and the game is never
             // constructed.
             isUnicode = testUnicode();

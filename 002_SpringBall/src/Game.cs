@@ -915,8 +915,8 @@ namespace SpringBall
                 strAdaptiveStep_jp = String.Format(" {0} ", kadap.ToString());
             }
             // iScorePos is the widest label so that all label columns line up left of centre.
-            iScorePos = (int)Math.Max(font.MeasureString(strBallCount).X, 
-                                      font.MeasureString(strHits).X);
+            iScorePos = (int)Math.Max(bTxtBallCount ? font.MeasureString(strBallCount).X : 0, 
+                                      bTxtHits ? font.MeasureString(strHits).X : 0);
             if (bTxtAdaptiveStep)
             {
                 iScorePos = (int)Math.Max((float)iScorePos, font.MeasureString(stagetxt).X);

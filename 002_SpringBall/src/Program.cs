@@ -35,6 +35,7 @@ namespace SpringBall
                 }
 
 
+                System.Text.Encoding.RegisterProvider(System.Text.CodePagesEncodingProvider.Instance);
                 using (Ball game = new Ball(args[0]))
                 {
                     game.Run();

@@ -363,9 +363,9 @@ namespace SpringBall
                 cancelbutton = new CancelButton(ball, graphics.GraphicsDevice.DisplayMode.Width - (int)(yScal(15) * sizeF + yScal(15)), yScal(15), yScal((int)(15 * sizeF)), 2f);
                 xpos = yScal(115);
             }
-            // The instruction audio is looked up under the Content folder as a .wma file; playback
-            // is only offered when it exists.
-            this.pathtosong = "Content\\" + ContentsubDir + this.pathtoinstruwav + ".wma";
+            // The instruction audio is looked up beside the program under the Content folder as a
+            // Song .xnb; playback is only offered when it exists.
+            this.pathtosong = Path.Combine(AppContext.BaseDirectory, ball.Content.RootDirectory, ContentsubDir.Replace('\\', Path.DirectorySeparatorChar) + this.pathtoinstruwav + ".xnb");
             songfound = System.IO.File.Exists(pathtosong);
             // When the audio file is missing, the name keeps its first four characters and gets
             // "01DE" appended, so LoadContent loads that fallback song instead. The name must be
@@ -425,8 +425,7 @@ namespace SpringBall
             ball.Components.Add(zennonor);
             ball.Components.Add(ok);
             ball.Components.Add(cancel);
-            // Added even when spoken is false and speak was never created in this call.
-            ball.Components.Add(speak);
+            if (spoken) ball.Components.Add(speak);
             ball.Components.Add(weiter);
             if (BAbbruchbutton)
             {
