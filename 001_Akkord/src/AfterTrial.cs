@@ -294,6 +294,7 @@ namespace Akkord
                 // The focus starts on the repeat-instructions button. yesclicked must follow
                 // btn1.Frame, because Enter and Space act on these flags and not on the frames.
                 yesclicked = btn1.Frame;
+                noclicked = btn2.Frame;
                 // Starts with Tab not yet held, so the first Tab press toggles the focus.
                 gedrueckt = false;// to bwtreten von shift+tab zu clicken
             }
@@ -366,9 +367,8 @@ namespace Akkord
                 }
                 else if (keystate.IsKeyDown(Keys.Tab) && !gedrueckt)
                 {
-                    // Toggling all four flags keeps the pairs opposite only if exactly one of
-                    // yesclicked and noclicked was true beforehand. After Initialize, noclicked is
-                    // still false in this instance until an arrow key or Tab sets it.
+                    // Toggling all four flags keeps the pairs opposite, because exactly one of
+                    // yesclicked and noclicked is true: Initialize sets both from the frames.
                     btn1.Frame = !btn1.Frame;
                     btn2.Frame = !btn2.Frame;
                     yesclicked = !yesclicked;
@@ -565,14 +565,14 @@ namespace Akkord
                 spriteBatch.DrawString(font, StraufBandBelassen, new Vector2(location.X, yScal(318)), new Color(Schriftfarbe), 0, Vector2.Zero, yScaleFloat(skalierung), SpriteEffects.None, 1.0f);
                 spriteBatch.DrawString(font, Strdavonfaelschlich, new Vector2(location.X, yScal(334)), new Color(Schriftfarbe), 0, Vector2.Zero, yScaleFloat(skalierung), SpriteEffects.None, 1.0f);
             }
-            // Numbers are right-aligned to location.X + xScal(185) by subtracting their width
-            // measured at skalierung. For example, a 20-pixel-wide number at 0.45 moves 9 pixels
-            // left. The rows are 16 reference units apart, from 270 to 334, and match the labels.
-            spriteBatch.DrawString(font, Game.Stueck_produziert.ToString(), new Vector2(location.X + xScal(185) - (int)(skalierung * font.MeasureString(Game.Stueck_produziert.ToString()).X), yScal(270)), new Color(Schriftfarbe), 0, Vector2.Zero, yScaleFloat(skalierung), SpriteEffects.None, 1.0f);
-            spriteBatch.DrawString(font, Game.Stueck_ausortiert.ToString(), new Vector2(location.X + xScal(185) - (int)(skalierung * font.MeasureString(Game.Stueck_ausortiert.ToString()).X), yScal(286)), new Color(Schriftfarbe), 0, Vector2.Zero, yScaleFloat(skalierung), SpriteEffects.None, 1.0f);
-            spriteBatch.DrawString(font, Game.Stueck_falsch_aussortiert.ToString(), new Vector2(location.X + xScal(185) - (int)(skalierung * font.MeasureString(Game.Stueck_falsch_aussortiert.ToString()).X), yScal(302)), new Color(Schriftfarbe), 0, Vector2.Zero, yScaleFloat(skalierung), SpriteEffects.None, 1.0f);
-            spriteBatch.DrawString(font, Game.Stueck_auf_Band_belassen.ToString(), new Vector2(location.X + xScal(185) - (int)(skalierung * font.MeasureString(Game.Stueck_auf_Band_belassen.ToString()).X), yScal(318)), new Color(Schriftfarbe), 0, Vector2.Zero, yScaleFloat(skalierung), SpriteEffects.None, 1.0f);
-            spriteBatch.DrawString(font, Game.Stueck_falsch_auf_Band_belassen.ToString(), new Vector2(location.X + xScal(185) - (int)(skalierung * font.MeasureString(Game.Stueck_falsch_auf_Band_belassen.ToString()).X), yScal(334)), new Color(Schriftfarbe), 0, Vector2.Zero, yScaleFloat(skalierung), SpriteEffects.None, 1.0f);
+            // Numbers are right-aligned to location.X + xScal(185) by subtracting their width at
+            // the drawn scale. For example, a 20-pixel-wide number at 0.45 moves 9 pixels left at
+            // the reference resolution. The rows are 16 reference units apart, from 270 to 334, and match the labels.
+            spriteBatch.DrawString(font, Game.Stueck_produziert.ToString(), new Vector2(location.X + xScal(185) - (int)yScaleFloat(skalierung * font.MeasureString(Game.Stueck_produziert.ToString()).X), yScal(270)), new Color(Schriftfarbe), 0, Vector2.Zero, yScaleFloat(skalierung), SpriteEffects.None, 1.0f);
+            spriteBatch.DrawString(font, Game.Stueck_ausortiert.ToString(), new Vector2(location.X + xScal(185) - (int)yScaleFloat(skalierung * font.MeasureString(Game.Stueck_ausortiert.ToString()).X), yScal(286)), new Color(Schriftfarbe), 0, Vector2.Zero, yScaleFloat(skalierung), SpriteEffects.None, 1.0f);
+            spriteBatch.DrawString(font, Game.Stueck_falsch_aussortiert.ToString(), new Vector2(location.X + xScal(185) - (int)yScaleFloat(skalierung * font.MeasureString(Game.Stueck_falsch_aussortiert.ToString()).X), yScal(302)), new Color(Schriftfarbe), 0, Vector2.Zero, yScaleFloat(skalierung), SpriteEffects.None, 1.0f);
+            spriteBatch.DrawString(font, Game.Stueck_auf_Band_belassen.ToString(), new Vector2(location.X + xScal(185) - (int)yScaleFloat(skalierung * font.MeasureString(Game.Stueck_auf_Band_belassen.ToString()).X), yScal(318)), new Color(Schriftfarbe), 0, Vector2.Zero, yScaleFloat(skalierung), SpriteEffects.None, 1.0f);
+            spriteBatch.DrawString(font, Game.Stueck_falsch_auf_Band_belassen.ToString(), new Vector2(location.X + xScal(185) - (int)yScaleFloat(skalierung * font.MeasureString(Game.Stueck_falsch_auf_Band_belassen.ToString()).X), yScal(334)), new Color(Schriftfarbe), 0, Vector2.Zero, yScaleFloat(skalierung), SpriteEffects.None, 1.0f);
             if (showLicence)
             {
                 // The licence texture is stretched to the full display width and placed two text

@@ -203,6 +203,7 @@ namespace Akkord
                 }
                 else 
                 {
+                    f.Close();
                     throw new Exception("wrong encoding in Efile");
                 }
             }
@@ -1193,6 +1194,7 @@ namespace Akkord
 
             image1.Dispose();
             draw1.Dispose();
+            memoryStream.Position = 0;
 
             return Microsoft.Xna.Framework.Graphics.Texture2D.FromStream(GraphicsDevice, memoryStream);
         }

@@ -260,12 +260,12 @@ namespace Akkord
                 spriteBatch.DrawString(font, Strdavonfaelschlich, new Vector2(pos.X, yScal(334)), new Color(Schriftfarbe), 0, Vector2.Zero, yScaleFloat(skalierung), SpriteEffects.None, 1.0f);
                 // Numbers are right-aligned at 185 scaled pixels from the label start: the scaled
                 // width of the number is subtracted, so with skalierung 0.45 a number 40 pixels
-                // wide starts 18 pixels left of that edge.
-                spriteBatch.DrawString(font, Game.Stueck_produziert.ToString(), new Vector2(pos.X + xScal(185) - (int)(skalierung * font.MeasureString(Game.Stueck_produziert.ToString()).X), yScal(270)), new Color(Schriftfarbe), 0, Vector2.Zero, yScaleFloat(skalierung), SpriteEffects.None, 1.0f);
-                spriteBatch.DrawString(font, Game.Stueck_ausortiert.ToString(), new Vector2(pos.X + xScal(185) - (int)(skalierung * font.MeasureString(Game.Stueck_ausortiert.ToString()).X), yScal(286)), new Color(Schriftfarbe), 0, Vector2.Zero, yScaleFloat(skalierung), SpriteEffects.None, 1.0f);
-                spriteBatch.DrawString(font, Game.Stueck_falsch_aussortiert.ToString(), new Vector2(pos.X + xScal(185) - (int)(skalierung * font.MeasureString(Game.Stueck_falsch_aussortiert.ToString()).X), yScal(302)), new Color(Schriftfarbe), 0, Vector2.Zero, yScaleFloat(skalierung), SpriteEffects.None, 1.0f);
-                spriteBatch.DrawString(font, Game.Stueck_auf_Band_belassen.ToString(), new Vector2(pos.X + xScal(185) - (int)(skalierung * font.MeasureString(Game.Stueck_auf_Band_belassen.ToString()).X), yScal(318)), new Color(Schriftfarbe), 0, Vector2.Zero, yScaleFloat(skalierung), SpriteEffects.None, 1.0f);
-                spriteBatch.DrawString(font, Game.Stueck_falsch_auf_Band_belassen.ToString(), new Vector2(pos.X + xScal(185) - (int)(skalierung * font.MeasureString(Game.Stueck_falsch_auf_Band_belassen.ToString()).X), yScal(334)), new Color(Schriftfarbe), 0, Vector2.Zero, yScaleFloat(skalierung), SpriteEffects.None, 1.0f);
+                // wide starts 18 pixels left of that edge at the reference resolution.
+                spriteBatch.DrawString(font, Game.Stueck_produziert.ToString(), new Vector2(pos.X + xScal(185) - (int)yScaleFloat(skalierung * font.MeasureString(Game.Stueck_produziert.ToString()).X), yScal(270)), new Color(Schriftfarbe), 0, Vector2.Zero, yScaleFloat(skalierung), SpriteEffects.None, 1.0f);
+                spriteBatch.DrawString(font, Game.Stueck_ausortiert.ToString(), new Vector2(pos.X + xScal(185) - (int)yScaleFloat(skalierung * font.MeasureString(Game.Stueck_ausortiert.ToString()).X), yScal(286)), new Color(Schriftfarbe), 0, Vector2.Zero, yScaleFloat(skalierung), SpriteEffects.None, 1.0f);
+                spriteBatch.DrawString(font, Game.Stueck_falsch_aussortiert.ToString(), new Vector2(pos.X + xScal(185) - (int)yScaleFloat(skalierung * font.MeasureString(Game.Stueck_falsch_aussortiert.ToString()).X), yScal(302)), new Color(Schriftfarbe), 0, Vector2.Zero, yScaleFloat(skalierung), SpriteEffects.None, 1.0f);
+                spriteBatch.DrawString(font, Game.Stueck_auf_Band_belassen.ToString(), new Vector2(pos.X + xScal(185) - (int)yScaleFloat(skalierung * font.MeasureString(Game.Stueck_auf_Band_belassen.ToString()).X), yScal(318)), new Color(Schriftfarbe), 0, Vector2.Zero, yScaleFloat(skalierung), SpriteEffects.None, 1.0f);
+                spriteBatch.DrawString(font, Game.Stueck_falsch_auf_Band_belassen.ToString(), new Vector2(pos.X + xScal(185) - (int)yScaleFloat(skalierung * font.MeasureString(Game.Stueck_falsch_auf_Band_belassen.ToString()).X), yScal(334)), new Color(Schriftfarbe), 0, Vector2.Zero, yScaleFloat(skalierung), SpriteEffects.None, 1.0f);
             }
 
             if (showLicence)

@@ -826,15 +826,15 @@ namespace Akkord
                     new Rectangle(0, 0, (int)strdavonfaelschlichTextSize.Width, (int)strdavonfaelschlichTextSize.Height), new Color(pal[1]), 0f,
                     Vector2.Zero, yScaleFloat(skalierung), SpriteEffects.None, 1f);
             }
-            spriteBatch.DrawString(displayfont, "" + strStkProduziert, new Vector2(xScal(580) - (int)(skalierung * displayfont.MeasureString(strStkProduziert).X), yScal(270)), new Color(pal[1]), 0f,
+            spriteBatch.DrawString(displayfont, "" + strStkProduziert, new Vector2(xScal(580) - (int)yScaleFloat(skalierung * displayfont.MeasureString(strStkProduziert).X), yScal(270)), new Color(pal[1]), 0f,
             Vector2.Zero, yScaleFloat(skalierung), SpriteEffects.None, 1f);
-            spriteBatch.DrawString(displayfont, strStkAussortiert, new Vector2(xScal(580) - (int)(skalierung * displayfont.MeasureString(strStkAussortiert).X), yScal(270 + 16)), new Color(pal[1]), 0f,
+            spriteBatch.DrawString(displayfont, strStkAussortiert, new Vector2(xScal(580) - (int)yScaleFloat(skalierung * displayfont.MeasureString(strStkAussortiert).X), yScal(270 + 16)), new Color(pal[1]), 0f,
                 Vector2.Zero, yScaleFloat(skalierung), SpriteEffects.None, 1f);
-            spriteBatch.DrawString(displayfont, strStkFalschAussortiert, new Vector2(xScal(580) - (int)(skalierung * displayfont.MeasureString(strStkFalschAussortiert).X), yScal(270 + 32)), new Color(pal[1]), 0f,
+            spriteBatch.DrawString(displayfont, strStkFalschAussortiert, new Vector2(xScal(580) - (int)yScaleFloat(skalierung * displayfont.MeasureString(strStkFalschAussortiert).X), yScal(270 + 32)), new Color(pal[1]), 0f,
                 Vector2.Zero, yScaleFloat(skalierung), SpriteEffects.None, 1f);
-            spriteBatch.DrawString(displayfont, strStkAufBandBelassen, new Vector2(xScal(580) - (int)(skalierung * displayfont.MeasureString(strStkAufBandBelassen).X), yScal(270 + 48)), new Color(pal[1]), 0f,
+            spriteBatch.DrawString(displayfont, strStkAufBandBelassen, new Vector2(xScal(580) - (int)yScaleFloat(skalierung * displayfont.MeasureString(strStkAufBandBelassen).X), yScal(270 + 48)), new Color(pal[1]), 0f,
                 Vector2.Zero, yScaleFloat(skalierung), SpriteEffects.None, 1f);
-            spriteBatch.DrawString(displayfont, strStkFalschAufBandBelassen, new Vector2(xScal(580) - (int)(skalierung * displayfont.MeasureString(strStkFalschAufBandBelassen).X), yScal(270 + 64)), new Color(pal[1]), 0f,
+            spriteBatch.DrawString(displayfont, strStkFalschAufBandBelassen, new Vector2(xScal(580) - (int)yScaleFloat(skalierung * displayfont.MeasureString(strStkFalschAufBandBelassen).X), yScal(270 + 64)), new Color(pal[1]), 0f,
                 Vector2.Zero, yScaleFloat(skalierung), SpriteEffects.None, 1f);
             skalierung = 0.60f;
             spriteBatch.DrawString(displayfont, iSekunden.ToString(), new Vector2((xScal(secpos - 19) / 2f + xScal(19) - yScaleFloat(skalierung * displayfont.MeasureString(iSekunden.ToString()).X / 2)),
@@ -1025,9 +1025,12 @@ namespace Akkord
             graph.DrawString(Text, drawFont, System.Drawing.Brushes.Gray, 0f, 0f, System.Drawing.StringFormat.GenericTypographic);
             graph.MeasureString(Text, drawFont);
             bmp.Save(mStream, System.Drawing.Imaging.ImageFormat.Png);
+            mStream.Position = 0;
             Texture2D ttxt = Texture2D.FromStream(this.graphicsdevice, mStream);
             bmp.Dispose();
             graph.Dispose();
+            drawFont.Dispose();
+            mStream.Dispose();
             return ttxt;
         }
 

@@ -92,7 +92,7 @@ namespace Akkord
         {
             // The sheet has 64x32 cells, with the column given by product type and the row by
             // variant. Scaling multiplies in schrumpf so a falling product shrinks.
-            spriteBatch.Draw(producttex, new Vector2(xpos, ypos), new Rectangle(producttype * 64, variante*32, 64, 32), Color.Red, rotation, origin, xscal*schrumpf, SpriteEffects.None, 1);
+            spriteBatch.Draw(producttex, new Vector2(xpos, ypos), new Rectangle(producttype * 64, variante*32, 64, 32), Color.White, rotation, origin, xscal*schrumpf, SpriteEffects.None, 1);
         }
 
         public void Update(GameTime gameTime, float ff)

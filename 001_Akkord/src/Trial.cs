@@ -399,9 +399,10 @@ namespace Akkord
                     false);
             }
 
-            // With a single variant nothing is framed at first, so Enter leaves TrialVariante at
-            // -1 unless that button was framed some other way.
-            if (this.variantenzahl > 1)
+            // The first variant starts framed and focused, so Enter without an arrow key picks
+            // it, also when it is the only one.
+            this.index = 0;
+            if (this.variantenzahl > 0)
             {
                 this.Variante[0].Frame = true;
             }
@@ -409,6 +410,7 @@ namespace Akkord
             // Yes starts focused, so Enter without any arrow key means "with practice run".
             this.ok.Frame = true;
             this.yesclicked = this.ok.Frame;
+            this.noclicked = this.cancel.Frame;
             akkord.Components.Add(this.cpline);
             akkord.Components.Add(this.logo);
             // speak exists only when spoken is set.
@@ -581,9 +583,8 @@ namespace Akkord
                 // but Tab and Shift+Tab stop at the first and last variant.
                 if (this.keystate.IsKeyDown(Keys.Right) && !this.rgedrueckt)
                 {
-                    // index starts at 0 and is never reset by Initialize, so it keeps the last
-                    // focus from an earlier use of this object. Variante needs at least one
-                    // element here.
+                    // index is reset to the first variant by Initialize. Variante needs at least
+                    // one element here.
                     this.Variante[this.index].Frame = false;
                     this.rgedrueckt = true;
                     if (this.index < (this.variantenzahl - 1))

@@ -160,6 +160,24 @@ namespace AkkordTests
         }
 
         [Fact]
+        public void VariantScreenShownAgainStartsItsFocusOnTheFirstVariant()
+        {
+            Start();
+            Frame();
+            Frame(0.1, Keys.Right);                                // focus on B
+            Frame();
+            Frame(0.1, Keys.Enter);
+            Frame();
+            Assert.Equal(EGameState.Game, Frame(0.1, Keys.Enter));
+            akk.GameState = EGameState.Trial;                      // the same screen again
+            Frame();
+            Frame(0.1, Keys.Right);                                // from A on to B
+            Frame();
+            Frame(0.1, Keys.Enter);
+            Assert.Equal(1, Akkord.Akkord.TrialVariante);
+        }
+
+        [Fact]
         public void Utf16InstallationReadsItsTextsAndWritesUtf16Results()
         {
             foreach (var f in new[] { "de/AKK01", "de/PRB", "INSTRU" })
