@@ -181,7 +181,10 @@ namespace SpringBall
                     file.Close();
                     return true;
                 } else
+                {
+                    file.Close();
                     throw new Exception("wrong encoding in Efile");
+                }
             }
             else if (!System.IO.File.Exists(strInn + strEdatei))
                 throw new Exception("Efile not found.");
@@ -482,6 +485,11 @@ namespace SpringBall
                 ATrialbitmap.Dispose();
                 ATrialbitmapGraphics.Dispose();
 
+                // Each stream is rewound, because Save leaves it positioned after the PNG data.
+                Ueberschriftbuffer.Position = 0;
+                Instrubuffer.Position = 0;
+                Trialbuffer.Position = 0;
+                ATrialbuffer.Position = 0;
                 trial.Ueberschrifttexture = Texture2D.FromStream(GraphicsDevice, Ueberschriftbuffer);
                 trial.Instrutexture = Texture2D.FromStream(GraphicsDevice, Instrubuffer);
                 trial.Trialtexture = Texture2D.FromStream(GraphicsDevice, Trialbuffer);
@@ -510,6 +518,7 @@ namespace SpringBall
             Lizenzbitmapdyn.Dispose();
             LizenzbitmapGraphicsdyn.Dispose();
 
+            Lizenzbuffer.Position = 0;
             Texture2D LizenzTexture = Texture2D.FromStream(GraphicsDevice, Lizenzbuffer);
 
             // One licence texture instance is shared by trial, game and aftertrial.
@@ -1030,6 +1039,7 @@ namespace SpringBall
             }
             catch (Exception e)
             {
+                if (file != null) file.Close();
                 throw new Exception("Error while reading Edatei: " + e);
             }
         }
@@ -1203,6 +1213,7 @@ namespace SpringBall
             }
             catch (Exception e)
             {
+                if (file != null) file.Close();
                 throw new Exception("Error while reading INSTRWAV: " + e);
             }
         }

@@ -610,8 +610,8 @@ namespace SpringBall
                 this.spriteBatch.Draw(this._PanelTexture, this._PanelPosition, null, new Color(pal[3]), (float)0f, Vector2.Zero, (float)((Convert.ToDouble(this.racket.Width) / Convert.ToDouble(this._PanelTexture.Width))), SpriteEffects.None, 1f);
                 if (this.bBorderline)
                 {
-                    this.spriteBatch.Draw(this._BorderTextureL, new Rectangle(0, 0, racketHeight / 2, this.yRes), new Rectangle(0, 0, racketHeight/2, 1), new Color(pal[4]));
-                    this.spriteBatch.Draw(this._BorderTextureR, new Rectangle(this.xRes-racketHeight/2, 0, racketHeight / 2, this.yRes), new Rectangle(0, 0, racketHeight/2, 1), new Color(pal[4]));
+                    this.spriteBatch.Draw(this._BorderTextureL, new Rectangle(0, 0, racket.Height / 2, this.yRes), new Rectangle(0, 0, racketHeight/2, 1), new Color(pal[4]));
+                    this.spriteBatch.Draw(this._BorderTextureR, new Rectangle(this.xRes-racket.Height/2, 0, racket.Height / 2, this.yRes), new Rectangle(0, 0, racketHeight/2, 1), new Color(pal[4]));
                 }
                 // The licence notice shows while F9 is held, or always if the licence is not
                 // valid.
@@ -1031,8 +1031,7 @@ namespace SpringBall
 
         /// <summary>
         /// The label is drawn into a 200×100 bitmap, saved as PNG and loaded as a texture; longer
-        /// text is cut off. The memory stream is read after saving without moving its position back
-        /// to the start.
+        /// text is cut off. The memory stream is rewound to the start before it is read.
         /// </summary>
         private Texture2D RenderText(String Text)
         {
@@ -1043,9 +1042,12 @@ namespace SpringBall
                 g.DrawString(Text, myFont, System.Drawing.Brushes.LightGray, 0, 0, System.Drawing.StringFormat.GenericTypographic);
                 TextSize = g.MeasureString(Text, myFont);
                 bitmap.Save(s, System.Drawing.Imaging.ImageFormat.Png);
+                s.Position = 0;
                 Microsoft.Xna.Framework.Graphics.Texture2D txt = Microsoft.Xna.Framework.Graphics.Texture2D.FromStream(graphicsdevice, s);
                 bitmap.Dispose();
                 g.Dispose();
+                myFont.Dispose();
+                s.Dispose();
                 return txt;
         }
         #endregion

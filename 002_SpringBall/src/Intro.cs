@@ -237,6 +237,8 @@ namespace SpringBall
             Texture2D texture = Texture2D.FromStream(graphicsdevice, ms);
             bmp.Dispose();
             gfx.Dispose();
+            fnt.Dispose();
+            ms.Dispose();
             return texture;
         }
     }
