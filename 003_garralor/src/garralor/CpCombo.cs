@@ -35,7 +35,7 @@ namespace garralor
 		private int mouse_y;
 		private bool istouch;
 		private Rectangle comborect;
-		private Rectangle[] combotxtrect = new Rectangle[20];
+		private Rectangle[] combotxtrect;
 		/// <summary>
 		/// The constructor replaces this with the caller's own array, so later changes to that
 		/// array show up in the list.
@@ -127,6 +127,7 @@ namespace garralor
 			this.istouch = istouch;
 			comborect = new Rectangle(x_start, y_start, (int)size, (int)size);
 			txtcount = Text.GetLength(0);
+			combotxtrect = new Rectangle[txtcount];
 			// Text scale follows the display height against 480 lines, halved: a height of 960
 			// gives 1.0 and 480 gives 0.5. Pixel positions are not scaled.
 			scale = 0.5f * base.Game.GraphicsDevice.DisplayMode.Height / 480;

@@ -157,7 +157,7 @@ namespace garralor
 		        LabelbtnR8.Colour = colorLabelbtnR8;
 		    }
 		   if(isasian) {
-		    if(!typingallowed) { text.TrimEnd(cursor); }
+		    if(!typingallowed) { text = text.TrimEnd(cursor); }
 			else if(!text.EndsWith(cursor.ToString()))
 			{
 			    text += cursor;
@@ -166,6 +166,7 @@ namespace garralor
 		   // has drawn the texture.
 		   if(oldtext != text)
 		   {
+		     if(texture != null) texture.Dispose();
 		     texture = RenderText(text);
 		   }
 		     // The box counts as full when the scaled width reaches size_x minus both scaled
@@ -353,9 +354,12 @@ namespace garralor
             TextSize = Graph1.MeasureString(Text, Font1);
 
             bit1.Save(str1, System.Drawing.Imaging.ImageFormat.Png);
+            str1.Position = 0;
             Texture2D result = Texture2D.FromStream(this.graphicsdevice, str1);
 			bit1.Dispose();
 			Graph1.Dispose();
+			Font1.Dispose();
+			str1.Dispose();
             return result;
         }
 		#endregion

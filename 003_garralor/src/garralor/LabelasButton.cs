@@ -414,6 +414,8 @@ namespace garralor
             Texture2D ret = Texture2D.FromStream(graphicsdevice, TempStream);
             Dummybitmap.Dispose();
             DummyGfxCalcSize.Dispose();
+            MyFont.Dispose();
+            TempStream.Dispose();
 
             return ret;
         }

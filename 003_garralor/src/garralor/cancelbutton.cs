@@ -245,7 +245,7 @@ namespace garralor
             CancelbtnR8.Colour = pressed ? new Color(241, 239, 226) : new Color(0, 0, 0);
 
             //Lines cross
-            CancelbtnC1.CreateLine(new Vector2(i1 + 6, j1 + 6), new Vector2(i2 - 5, j2 - 5));
+            CancelbtnC1.CreateLine(new Vector2(i1 + 5, j1 + 5), new Vector2(i2 - 5, j2 - 5));
             CancelbtnC1.Thickness = thickness;
             CancelbtnC1.Colour = Color.Black;
             CancelbtnC2.CreateLine(new Vector2(i1 + 5, j2 - 5), new Vector2(i2 - 5, j1 + 5));

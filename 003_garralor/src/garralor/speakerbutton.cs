@@ -111,7 +111,7 @@ namespace garralor
 
         protected override void UnloadContent()
         {
-
+            spriteBatch.Dispose();
         }
 
         public override void Update(GameTime gameTime)
