@@ -237,6 +237,7 @@ namespace XNAlauf
         }
 
         private Texture2D strAnweisungTexture;
+        private Texture2D strBoxTexture;
         private SizeF strAnweisungTextSize;
 
         private SizeF TextSize;
@@ -458,9 +459,10 @@ namespace XNAlauf
             {
                 // This first call is made only to measure the full text for the box size. The
                 // texture it returns is not kept.
-                RenderText(csaVorgabe[question]);
+                RenderText(csaVorgabe[question]).Dispose();
                 textboxlaenge = TextSize.Width;
                 textboxhoehe = TextSize.Height;
+                if (strLauftextTexture != null) strLauftextTexture.Dispose();
                 strLauftextTexture = RenderText(editText(csaVorgabe[question]), laenge, 60, 1);
                 strLauftextTextSize = TextSize;
           }
@@ -636,17 +638,17 @@ namespace XNAlauf
                     {
                         if (gezeigteBuchstaben < csaVorgabe[Fragennummer].Length)
                         {
-                            // The visible letter count follows the offset in proportion. It only
-                            // updates while it is below the full length, so it never grows past
-                            // the text and Substring stays in range.
-                            gezeigteBuchstaben = (int)((float)versatz / strLauftextTextSize.Width * csaVorgabe[Fragennummer].Length);
+                            // The visible letter count follows the offset in proportion. It is kept
+                            // between 0 and the full length, so Substring stays in range when a
+                            // step runs past the end of the text or back past its start.
+                            gezeigteBuchstaben = Math.Max(0, Math.Min(csaVorgabe[Fragennummer].Length, (int)((float)versatz / strLauftextTextSize.Width * csaVorgabe[Fragennummer].Length)));
                         }
                     }
                     else
                     {
                         if (gezeigteBuchstaben < csaVorgabe[Fragennummer].Length)
                         {
-                            gezeigteBuchstaben = (int)((float)versatz / (float)(font.MeasureString(editText(csaVorgabe[Fragennummer])).X) * csaVorgabe[Fragennummer].Length);
+                            gezeigteBuchstaben = Math.Max(0, Math.Min(csaVorgabe[Fragennummer].Length, (int)((float)versatz / (float)(font.MeasureString(editText(csaVorgabe[Fragennummer])).X) * csaVorgabe[Fragennummer].Length)));
                         }
                     }
                 }
@@ -965,8 +967,10 @@ namespace XNAlauf
                      (int)(yRes / 10f + (scalecoefsmall) * (10 + textboxhoehe)),
                     (int)((scalecoefsmall) * (20 + textboxlaenge)), (int)Math.Max((scalecoefsmall) * 1, 1)), new Color(pal[1]));
                     // In box mode the text is drawn again each frame, showing only the letters
-                    // revealed so far.
-                    spriteBatch.Draw(RenderText(csaVorgabe[Fragennummer].Substring(0, gezeigteBuchstaben), 800, 22, 10),
+                    // revealed so far. The texture of the frame before is released first.
+                    if (strBoxTexture != null) strBoxTexture.Dispose();
+                    strBoxTexture = RenderText(csaVorgabe[Fragennummer].Substring(0, gezeigteBuchstaben), 800, 22, 10);
+                    spriteBatch.Draw(strBoxTexture,
                     new Vector2((int)(xRes / 2f - (scalecoefsmall) * textboxlaenge / 2), (int)(yRes / 10f)),
                     new Rectangle(0, 0, (int)(textboxlaenge), (int)(textboxhoehe)), new Color(pal[2]), 0, Vector2.Zero, scalecoefsmall, SpriteEffects.None, 0);
 
@@ -1017,6 +1021,7 @@ namespace XNAlauf
                     // RenderText builds a new bitmap and texture each time.
                     if (Anweisung != Anweisung_alt)
                     {
+                        if (strAnweisungTexture != null) strAnweisungTexture.Dispose();
                         strAnweisungTexture = RenderText(Anweisung);
                         strAnweisungTextSize = TextSize;
                         Anweisung_alt = Anweisung;
@@ -1230,11 +1235,13 @@ namespace XNAlauf
             TextSize = g.MeasureString(Text, font);
             b.Save(memoryStream, ImageFormat.Png);
 
-            // The stream's position stays at the end after Save, so this call depends on how
-            // Texture2D.FromStream reads the stream.
+            // The stream's position stays at the end after Save, so it is rewound first.
+            memoryStream.Position = 0;
             Texture2D newTexture = Texture2D.FromStream(graphicsdevice, memoryStream);
             b.Dispose();
             g.Dispose();
+            font.Dispose();
+            memoryStream.Dispose();
             return newTexture;
         }
 

@@ -421,10 +421,11 @@ namespace XNAlauf
             if (isRunTxt)
             {
                 // Running-text speeds are scaled by dxTuneFactor. For example, fIncrease 2 with a
-                // factor 0.5 becomes 4. A factor of 0 gives infinity, not an exception. iSpeed was
-                // already derived in ReadEdatei and does not see this scaling.
+                // factor 0.5 becomes 4. A factor of 0 gives infinity, not an exception. iSpeed is
+                // derived again from the scaled fIncrease, as in ReadEdatei.
                 fIncrease /= dxTuneFactor;
                 DeltaIncr /= dxTuneFactor;
+                iSpeed = (int)(fIncrease * 2.0f);
             }
           
             // Bit 7 is ORed into kabot, which readResults writes to the result file.
@@ -1135,6 +1136,7 @@ namespace XNAlauf
                file = new StreamReader(strPath);
                 file.ReadLine();
                 dxTuneFactor = (float)Convert.ToDouble(file.ReadLine(), System.Globalization.CultureInfo.InvariantCulture);
+                file.Close();
             }
             catch (Exception exc)
             {
@@ -1261,8 +1263,8 @@ namespace XNAlauf
             bitmap.Save(stream, System.Drawing.Imaging.ImageFormat.Png);
             bitmap.Dispose();
             graph.Dispose();
-            // The stream is positioned after the PNG data when it is passed on. This call assumes
-            // the reader starts from the beginning; the shown code does not rewind the stream.
+            // Save leaves the stream positioned after the PNG data, so it is rewound first.
+            stream.Position = 0;
             return Texture2D.FromStream(GraphicsDevice, stream);          
         }
 
@@ -1281,7 +1283,7 @@ namespace XNAlauf
                 // Only the first line is read; it holds the task count and options such as
                 // "/skip".
                 strAlfa = file.ReadLine();
-
+                file.Close();
             }
             catch (Exception exc)
             {
@@ -1367,14 +1369,15 @@ namespace XNAlauf
                 }
                 // After the loop, xi is the number of tasks filled.
                 xi--;
+                file.Close();
 
                 //Randomisierung
                 if (cf.fnisbit(kart, 5))
                 {
                     for (int xxi = 1; xxi <= xi; xxi++)
                     {
-                        // Next(1, xi) never returns xi itself, and a single task stays in place.
-                        int zufall = _rd.Next(1, xi);
+                        // Next(1, xi + 1) takes any of the tasks 1 to xi.
+                        int zufall = _rd.Next(1, xi + 1);
                         sw = z[zufall];
                         z.SetValue(z[xxi], zufall);
                         z.SetValue(sw, xxi);

@@ -179,9 +179,9 @@ namespace XNAlauf {
                 // labels run A, B, C from character code 65.
                 Variante[f] = new LabelasButton(lauf, pathtofont, (int)(graphics.GraphicsDevice.DisplayMode.Width / 2 - (0.75f * (f < a ? a : variantenzahl - a) - 0.5f) * d + 1.5f * d * (f < a ? f : f - a)), yScal(400) + (f < a ? 0 : (int)(1.5f * e)), d * sizeF, e * sizeF, 2.0f, Convert.ToChar(65 + f).ToString(), false, true, true, false);
             }
-            // The first variant starts framed so Enter or Space has a target; with one variant
-            // nothing is framed until it is chosen.
-            if (variantenzahl > 1) {
+            // The first variant starts framed so Enter or Space has a target, also when it is the
+            // only one.
+            if (variantenzahl > 0) {
                 Variante[0].Frame = true;
             }
 
@@ -361,8 +361,7 @@ namespace XNAlauf {
                                 Lauf.TrialVariante = f;
                             }
                         }
-                        // If no button is framed, TrialVariante keeps its earlier value, which
-                        // starts at -1 from the constructor and then fails as an index.
+                        // One button is always framed here, because Initialize frames the first.
                         this.Variante[Lauf.TrialVariante].Frame = true;
                         this.Variante[Lauf.TrialVariante].Pressed = true;
                      
