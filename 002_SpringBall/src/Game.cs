@@ -570,8 +570,8 @@ namespace SpringBall
                 }
                 else
                 {
-                    spriteBatch.DrawString(this.font, strAdaptiveStep, new Vector2((xRes / 2 - yScaleFloat(scale) * iScorePos) / 1, textpos + yScaleFloat(scale) * (font.MeasureString(strHits).Y + font.MeasureString(strBallCount).Y) + 2), new Color(pal[1]), 0, Vector2.Zero, yScaleFloat(scale), SpriteEffects.None, 1f);
-                    spriteBatch.DrawString(this.font, strAdaptiveStepN, new Vector2(xRes / 2 + font.MeasureString(" 00").X - font.MeasureString(strAdaptiveStepN).X, textpos + yScaleFloat(scale) * (font.MeasureString(strHits).Y + font.MeasureString(strBallCount).Y) + 2), new Color(pal[1]), 0, Vector2.Zero, yScaleFloat(scale), SpriteEffects.None, 1f);
+                    spriteBatch.DrawString(this.font, strAdaptiveStep, new Vector2((xRes / 2 - yScaleFloat(scale) * iScorePos) / 1, textpos + yScaleFloat(scale) * ((bTxtHits ? font.MeasureString(strHits).Y : 0) + (bTxtBallCount ? font.MeasureString(strBallCount).Y : 0)) + 2), new Color(pal[1]), 0, Vector2.Zero, yScaleFloat(scale), SpriteEffects.None, 1f);
+                    spriteBatch.DrawString(this.font, strAdaptiveStepN, new Vector2(xRes / 2 + font.MeasureString(" 00").X - font.MeasureString(strAdaptiveStepN).X, textpos + yScaleFloat(scale) * ((bTxtHits ? font.MeasureString(strHits).Y : 0) + (bTxtBallCount ? font.MeasureString(strBallCount).Y : 0)) + 2), new Color(pal[1]), 0, Vector2.Zero, yScaleFloat(scale), SpriteEffects.None, 1f);
                 }
             }
             if (bTxtAufNo)

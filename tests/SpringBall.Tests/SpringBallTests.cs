@@ -181,6 +181,20 @@ namespace SpringBall.Tests
         }
 
         [Fact]
+        public void StageLineShowsWithoutTheHitCount()
+        {
+            using var r = new Run(Adaptive + "00100", dir =>
+            {
+                string e = Path.Combine(dir, "de", "BALL1");
+                Encoding cp850 = Encoding.GetEncoding(850);
+                File.WriteAllText(e, File.ReadAllText(e, cp850).Replace("B110000000100111,", "B110000000100011,"), cp850);
+            });
+            r.Until(Keys.Enter, EGameState.Game);
+            r.Frame();
+            Assert.Equal(EGameState.Game, r.Ball.GameState);
+        }
+
+        [Fact]
         public void Utf16InstallationIsReadAndWritesRDatInUtf16()
         {
             using var r = new Run(Plain + "00200", dir =>
