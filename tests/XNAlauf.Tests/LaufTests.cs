@@ -196,8 +196,9 @@ namespace XNAlauf.Tests
             Assert.Equal("Brüc", eingabe.text);
         }
 
-        [Fact]
-        public void Utf16InstallationReadsKeyboardListAndComboLoadsTheLayout()
+        /// <summary>Makes the installation a UTF-16 one with this keyboard list; US English is
+        /// the current layout. With touch, every frame counts as a touch where the pointer is.</summary>
+        private void Unicode(string keyboards, bool touch = false)
         {
             // The Edatei and PRB take the name .txt in UTF-16; the other texts keep their names.
             foreach (string f in new[] { "de/LAUFE", "de/PRB", "de/WOERTER", "INSTRU" })
@@ -206,10 +207,24 @@ namespace XNAlauf.Tests
                 File.Delete(dir + f);
                 File.WriteAllText(dir + f + (f.Contains("/L") || f.Contains("/P") ? ".txt" : ""), text, Encoding.Unicode);
             }
-            File.WriteAllText(dir + "keyboardID.txt", "\"Deutsch\",\"0407\"\r\n\"English (US)\",\"0409\"\r\n*\r\n");
+            File.WriteAllText(dir + "keyboardID.txt", keyboards + "*\r\n");
             File.WriteAllText(dir + "nn.txt", "Musterpraxis Beispielstadt\r\n");
             File.WriteAllText(dir + "8n.txt", "0,0,0,0,0,00001234\r\n");
+            if (touch) File.WriteAllText(dir + "CVOR", File.ReadAllText(dir + "CVOR").Replace(",100,2,", ",100,6,"));   // tavs bit 2
             LoadKeyboardLayout("00000409", 1);
+        }
+
+        /// <summary>A touch at the middle of the rectangle: the frames that see it.</summary>
+        private void Touch(Rectangle r, int frames = 1)
+        {
+            Mouse.SetPosition(r.Center.X, r.Center.Y);
+            Frames(frames);
+        }
+
+        [Fact]
+        public void Utf16InstallationReadsKeyboardListAndComboLoadsTheLayout()
+        {
+            Unicode("\"Deutsch\",\"0407\"\r\n\"English (US)\",\"0409\"\r\n");
 
             Start();
             Assert.True(lauf.isUnicode);
@@ -226,6 +241,44 @@ namespace XNAlauf.Tests
 
             Assert.Equal(0, Field(Game, "comboCursor"));
             Assert.Equal((IntPtr)0x04070407, GetKeyboardLayout(0));
+            LoadKeyboardLayout("00000409", 1);
+        }
+
+        private const string FiveLayouts = "\"Deutsch\",\"0407\"\r\n\"English (US)\",\"0409\"\r\n\"Français\",\"040C\"\r\n" +
+            "\"Italiano\",\"0410\"\r\n\"Polski\",\"0415\"\r\n";
+
+        [Fact]
+        public void HiddenKeyboardComboTakesNoTouch()
+        {
+            Unicode(FiveLayouts, touch: true);
+            Start();
+            CpCombo combo = (CpCombo)Field(Game, "cpcombo");
+            Assert.False(combo.Visible);                                // the word runs, no input field
+            Touch(combo.rect);                                          // where Weiter stands later
+            Touch(((Rectangle[])Field(combo, "combotxtrect"))[4], 2);
+
+            Assert.Equal(1, Field(Game, "comboCursor"));
+            Assert.Equal((IntPtr)0x04090409, GetKeyboardLayout(0));
+            LoadKeyboardLayout("00000409", 1);
+        }
+
+        [Fact]
+        public void ChoosingALayoutOverOkKeepsTheAnswerOpen()
+        {
+            Unicode(FiveLayouts, touch: true);
+            Start();
+            Frames(1, Keys.Space);
+            Frames(1);
+            Type("Hau");
+            CpCombo combo = (CpCombo)Field(Game, "cpcombo");
+            Touch(combo.rect);                                          // opens the list
+            Rectangle row = ((Rectangle[])Field(combo, "combotxtrect"))[0];
+            Assert.True(((LabelasButton)Field(Game, "ok")).rect.Intersects(row));
+            Touch(row, 2);
+
+            Assert.True(((EditField)Field(Game, "eingabe")).Visible);
+            Assert.Equal(0, Field(Game, "vn"));
+            Assert.Equal(0, Field(Game, "comboCursor"));
             LoadKeyboardLayout("00000409", 1);
         }
 

@@ -103,8 +103,9 @@ namespace garralor
 		}
 		public bool Pressed
 		{
-			// Lets outside code open (true) or close (false) the list. Update also changes this
-			// every frame.
+			// Lets outside code open (true) or close (false) the list, or see whether it is open.
+			// Update also changes this every frame.
+			get { return pressed; }
 			set { pressed = value; }
 		}
 		
@@ -260,8 +261,8 @@ namespace garralor
 			mouse_x = mouseState.X;
 			mouse_y = mouseState.Y;
 
-			// mouse clicking
-			if ((mouseState.LeftButton == ButtonState.Pressed) || (istouch))
+			// mouse clicking; a hidden combo takes no clicks
+			if (Visible && ((mouseState.LeftButton == ButtonState.Pressed) || (istouch)))
 				clicked = true;
 			else clicked = false;
 

@@ -900,12 +900,13 @@ namespace XNAlauf
                 }
                 else
                 {
-                    if (ok.Visible && ok.rect.Contains(new Point(mouse_x, mouse_y)) && istouch)
+                    // A click on the open keyboard list, which may lie over OK, is the list's.
+                    if (ok.Visible && ok.rect.Contains(new Point(mouse_x, mouse_y)) && istouch && !(isunicode && cpcombo.Pressed))
                     {
                         okpressed = true;
                         Mouse.SetPosition(0, 0);
                     }
-                    else if (ok.Visible && ok.rect.Contains(new Point(mouse_x, mouse_y)) && clicked)
+                    else if (ok.Visible && ok.rect.Contains(new Point(mouse_x, mouse_y)) && clicked && !(isunicode && cpcombo.Pressed))
                     {
                         clicked = false;
                         okclicked = true;
