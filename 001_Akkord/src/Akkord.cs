@@ -403,8 +403,9 @@ namespace Akkord
             // t2 is the length of one interval. For example, 150 / (11 - 1) = 15.
             t2 = totaltime / (nn - 1);
             // nprob is converted to a number of intervals. For example, nprob = 3 with t2 = 15
-            // gives 1 + 15 / 15 = 2. A value of 0 is left unchanged.
-            if (Convert.ToBoolean(nprob)) { nprob = (int)(1 + (nprob * 5) / t2); }
+            // gives 1 + 15 / 15 = 2. It is at least 2, one interval, so that nprob = 1 with t2 = 6
+            // still gives a practice run. A value of 0 is left unchanged.
+            if (Convert.ToBoolean(nprob)) { nprob = Math.Max(2, (int)(1 + (nprob * 5) / t2)); }
 
             string[] instruSegments = new string[4];
 
@@ -709,6 +710,8 @@ namespace Akkord
                             // Once the screen after the practice run has been left, no further
                             // practice, offer or variant choice is made.
                             bProbe = false; bOffer = false; bVariante = false;
+                            // A cancel from here on reports no interval of the practice run.
+                            game.Ncancel = 0;
                             GameState = newState;
                         }
                     }
@@ -925,7 +928,8 @@ namespace Akkord
         }
         protected void ReadCVOR()
         {
-            CVOR cvor = new CVOR(strProzess);
+            // A process folder holding a space comes quoted from Commandline; the path has none.
+            CVOR cvor = new CVOR(strProzess.Trim('"'));
             xRes = cvor.xRes;
             yRes = cvor.yRes;
             khar = cvor.khar;

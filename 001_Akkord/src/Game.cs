@@ -528,7 +528,7 @@ namespace Akkord
                 {
                     cancelbutton.Pressed = true;
                     bCancel = true;
-                    return EGameState.Result;
+                    return Abbruch();
                 }
             }
             Rectangle sptup = speedup.rect;
@@ -565,6 +565,9 @@ namespace Akkord
                     sortouttyp = Band[5];
                 }
                 Band[5] = 0; // aussortiert durch Klappe-offen-Bedingung in nächster Anweisung
+                // As Draw decides it for an emptied slot 5: a belt shift in this Update counts
+                // the item removed rightly when it was faulty.
+                brichtigsortiert = sortouttyp > 1;
 
             }
             // The belt advances one slot once the accumulated offset ff reaches half an item

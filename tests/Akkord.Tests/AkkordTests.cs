@@ -55,11 +55,11 @@ namespace AkkordTests
         }
 
         // Edatei AKK01, k, ksc, maus 00, nn, nprob, process folder "./": as Program passes it.
-        void Start(string k = "01", string ksc = "01", string nn = "012", string nprob = "00")
+        void Start(string k = "01", string ksc = "01", string nn = "012", string nprob = "00", string folder = "./")
         {
             // The belt's lines are built once per process (static flag); a new game needs its own.
             typeof(Akkord.Akkord).Assembly.GetType("Akkord.Game").GetField("componentsadded", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
-            akk = new Akkord.Akkord("AKK01" + k + ksc + "00" + nn + nprob + "./");
+            akk = new Akkord.Akkord("AKK01" + k + ksc + "00" + nn + nprob + folder);
             akk.IsFixedTimeStep = false;
             akk.InactiveSleepTime = TimeSpan.Zero;
         }
@@ -79,6 +79,17 @@ namespace AkkordTests
         {
             for (int i = 0; i < 200 && Frame(seconds) == state; i++) { }
             return akk.GameState;
+        }
+
+        // Variant A, "Ja" to the practice run, the intro and the practice run: the state after it.
+        EGameState ThroughPractice()
+        {
+            Frame(0.1, Keys.A);
+            Frame();
+            Frame(0.1, Keys.J);
+            Pass(EGameState.Trial, 0.1);
+            Pass(EGameState.Intro, 1);
+            return Pass(EGameState.Game, 6.5);
         }
 
         object Field(string name) => typeof(Akkord.Akkord).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(akk);
@@ -133,6 +144,51 @@ namespace AkkordTests
             var path = seen.Where((s, i) => i == 0 || s != seen[i - 1]).ToArray();
             Assert.Equal(new[] { EGameState.Trial, EGameState.Intro, EGameState.Game, EGameState.AfterTrial, EGameState.Trial, EGameState.Game, EGameState.Result }, path);
             Assert.StartsWith("\"c\",2,", Rdat()[0]);                // cancelled after two intervals
+        }
+
+        [Fact]
+        public void CancelAfterPracticeAndInstructionReportsNoInterval()
+        {
+            Start(nprob: "02");
+            Frame();
+            Assert.Equal(EGameState.AfterTrial, ThroughPractice());
+            Frame(0.1, Keys.Enter);                                // "Instruktion nochmal"
+            Assert.Equal(EGameState.Trial, Pass(EGameState.AfterTrial, 0.1));
+            Assert.Equal(EGameState.Result, Frame(0.1, Keys.LeftControl, Keys.Q));
+            Assert.StartsWith("\"c\",0,", Rdat()[0]);
+        }
+
+        [Fact]
+        public void ProcessFolderWithASpaceIsRead()
+        {
+            Directory.CreateDirectory("Prozess Ordner");
+            File.Copy("CVOR", "Prozess Ordner/CVOR");
+            Start(folder: "Prozess Ordner/");
+            Assert.Equal(EGameState.Trial, Frame());
+        }
+
+        /// <summary>The flap comes fully open for a faulty item in the last frame before the belt
+        /// moves on: the item counts as removed rightly.</summary>
+        [Fact]
+        public void FaultyItemRemovedJustBeforeTheShiftCountsAsRight()
+        {
+            Start();
+            Frame();
+            Frame(0.1, Keys.A);
+            Frame();
+            Assert.Equal(EGameState.Game, Frame(0.1, Keys.Enter));
+            Frame(0.001);
+            Type game = typeof(Akkord.Akkord).Assembly.GetType("Akkord.Game");
+            object g = Field("game");
+            FieldInfo F(string name) => game.GetField(name, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static);
+            ((int[])F("Band").GetValue(null))[5] = 2;                // a faulty item at the flap
+            F("oeffnungsgrad").SetValue(g, 1f);                      // the flap is fully open at the next Draw
+            game.GetProperty("aussort_aktiv").SetValue(null, true);
+            F("ff").SetValue(g, (int)F("ItemWidth").GetValue(g) / 2 - 2.5f * (float)F("fincr").GetValue(g));
+            int removed = (int)F("Stueck_ausortiert").GetValue(null), wrong = (int)F("Stueck_falsch_aussortiert").GetValue(null);
+            for (int i = 0; i < 4; i++) Frame(0.001);
+            Assert.Equal(removed + 1, (int)F("Stueck_ausortiert").GetValue(null));
+            Assert.Equal(wrong, (int)F("Stueck_falsch_aussortiert").GetValue(null));
         }
 
         [Fact]
@@ -209,12 +265,7 @@ namespace AkkordTests
             Start(nprob: "02");
             Frame();
             Assert.True((bool)Field("isasian"));
-            Frame(0.1, Keys.A);
-            Frame();
-            Frame(0.1, Keys.J);
-            Pass(EGameState.Trial, 0.1);
-            Pass(EGameState.Intro, 1);
-            Assert.Equal(EGameState.AfterTrial, Pass(EGameState.Game, 6.5));
+            Assert.Equal(EGameState.AfterTrial, ThroughPractice());
             Assert.Equal(EGameState.Game, Frame(0.1, Keys.Enter)); // Weiter
             Assert.Equal(EGameState.End, Pass(EGameState.Game, 6.5));
             Frame(0.1, Keys.Enter);
@@ -250,6 +301,7 @@ namespace AkkordTests
         [Theory]
         [InlineData("012", "02", 11, 6.0, 2)]                      // shift 60 s
         [InlineData("012", "10", 11, 6.0, 9)]
+        [InlineData("012", "01", 11, 6.0, 2)]                      // at least one interval
         [InlineData("060", "02", 41, 7.5, 2)]                      // shift 300 s
         public void IntervalCountFromNnAndNprob(string nn, string nprob, int points, double t2, int practice)
         {
