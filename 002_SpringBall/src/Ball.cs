@@ -1050,7 +1050,8 @@ namespace SpringBall
         /// </summary>
         protected void ReadCVOR()
         {
-            garralor.CVOR cvor = new garralor.CVOR(strProzess);
+            // A process folder holding a space comes quoted from Commandline; the path has none.
+            garralor.CVOR cvor = new garralor.CVOR(strProzess.Trim('"'));
 
             xRes = cvor.xRes;
             yRes = cvor.yRes;

@@ -35,7 +35,7 @@ namespace SpringBall.Tests
             Path.Combine(Path.GetDirectoryName(me), "..", "..", "002_SpringBall", "sample");
 
         /// <param name="cmd">the fixed columns before the process folder: E-file, k, ksc, maus, nn, nprob</param>
-        public Run(string cmd, Action<string> edit = null)
+        public Run(string cmd, Action<string> edit = null, string folder = "./")
         {
             Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
             foreach (string f in Directory.GetFiles(Sample(), "*", SearchOption.AllDirectories))
@@ -46,7 +46,7 @@ namespace SpringBall.Tests
             }
             edit?.Invoke(Dir);
             Directory.SetCurrentDirectory(Dir);
-            Ball = new Ball(cmd + "./");
+            Ball = new Ball(cmd + folder);
             held.Clear();
             Ball.IsFixedTimeStep = false;
             Frame();                                           // Initialize: the Trial screen
@@ -178,6 +178,17 @@ namespace SpringBall.Tests
             Assert.Equal($"0,0,{maxHits},{maxHits},3223", rdat[2]);
             Assert.Equal("3", g[26]);                           // kadap
             Assert.Equal((36 + 7 * 8).ToString(), g[10]);       // v1: paddle length at stage 3
+        }
+
+        [Fact]
+        public void ProcessFolderWithASpaceIsRead()
+        {
+            using var r = new Run(Plain + "00200", dir =>
+            {
+                Directory.CreateDirectory(Path.Combine(dir, "Prozess Ordner"));
+                File.Copy(Path.Combine(dir, "CVOR"), Path.Combine(dir, "Prozess Ordner", "CVOR"));
+            }, "Prozess Ordner/");
+            Assert.Equal(EGameState.Trial, r.Ball.GameState);
         }
 
         [Fact]
