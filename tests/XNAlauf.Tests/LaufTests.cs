@@ -77,9 +77,9 @@ namespace XNAlauf.Tests
         }
 
         /// <summary>Starts Lauf for nn items and chooses the variant with its letter key.</summary>
-        private void Start(string nn = "003", Keys variant = Keys.A)
+        private void Start(string nn = "003", Keys variant = Keys.A, string folder = "./")
         {
-            lauf = new Lauf("LAUFE010100" + nn + "00./");
+            lauf = new Lauf("LAUFE010100" + nn + "00" + folder);
             keys = (List<Keys>)typeof(Keyboard).GetField("_keys", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
             lauf.RunOneFrame();
             Assert.Equal(EGameState.Trial, lauf.GameState);
@@ -154,6 +154,45 @@ namespace XNAlauf.Tests
             Assert.Equal("\"A\"", g[18]);
             Assert.Equal("\"e\",3", r[1]);
             Assert.StartsWith("1,2,-1,", r[2]);                       // attempts, minus for the unsolved item
+        }
+
+        [Fact]
+        public void ProcessFolderWithASpaceIsRead()
+        {
+            Directory.CreateDirectory(dir + "Prozess Ordner");
+            File.Copy(dir + "CVOR", dir + "Prozess Ordner/CVOR");
+            Start(folder: "Prozess Ordner/");
+            Assert.Equal(EGameState.Game, lauf.GameState);
+        }
+
+        [Fact]
+        public void SpaceThatStartsTheTestDoesNotOpenTheAnswer()
+        {
+            Start(variant: Keys.None);
+            Frames(3, Keys.Space);                                      // chooses variant A, still held in the game
+            Frames(1);
+            Assert.Equal(EGameState.Game, lauf.GameState);
+            Assert.False(((EditField)Field(Game, "eingabe")).Visible);
+        }
+
+        [Fact]
+        public void NegativeVonStartsAtAWholeTask()
+        {
+            Params("WOERTER,0,0,0", "WOERTER,-3,0,0");
+            Start("001");
+            float von = (float)Field(Game, "von");
+            Assert.Equal(Math.Floor(von), von);
+            Assert.NotNull(((string[])Field(Game, "csaVorgabe"))[(int)Field(Game, "Fragennummer")]);
+        }
+
+        [Fact]
+        public void SkipListIsReadToItsEnd()
+        {
+            Encoding cp = Encoding.GetEncoding(850);
+            File.WriteAllText(dir + "de/WOERTER", File.ReadAllText(dir + "de/WOERTER", cp).Replace("zu 3", "zu 3 /skip"), cp);
+            Start();
+            Assert.Equal(EGameState.Game, lauf.GameState);
+            Assert.Equal("Haus", ((string[])Field(Game, "csaVorgabe"))[(int)Field(Game, "Fragennummer")]);
         }
 
         [Fact]

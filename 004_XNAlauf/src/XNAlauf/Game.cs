@@ -206,6 +206,7 @@ namespace XNAlauf
         private bool richtigeAntwort;
         private bool geantwortet;
         private bool spacepressed;
+        private bool spaceheld;
         private bool weiterpressed;
         private bool eingeben;
 
@@ -251,6 +252,7 @@ namespace XNAlauf
             EventInput.InputSystem.CharEntered += new CharEnteredHandler(CharacterEntered);
             TextBuffer = "";
             bSpacebarEnabled = true;
+            spaceheld = Keyboard.GetState().IsKeyDown(Keys.Space);
             gezeigteBuchstaben = 0;
             cursor = (Char)Convert.ToInt32("0xF00B", 16);
             xposition = xRes;
@@ -672,9 +674,10 @@ namespace XNAlauf
 
                 // Space opens the input only when it is released. Pressing it sets a flag, and
                 // releasing it sets eingeben, so the same key cannot also be typed into the box.
+                // A Space still held from the screen before is ignored until it is released.
                 if (keystate.IsKeyDown(Keys.Space))
                 {
-                    if (!eingabe.Visible) { spacepressed = true; }
+                    if (!eingabe.Visible && !spaceheld) { spacepressed = true; }
                 }
                 else if ((keystate.IsKeyUp(Keys.Space)) & spacepressed)
                 {
@@ -684,6 +687,7 @@ namespace XNAlauf
                 }
                 else
                 {
+                    spaceheld = false;
                     // Direction and speed keys work only while the input field is closed. Right
                     // and Left are edge-triggered through rgedrueckt and lgedrueckt, so one press
                     // changes the speed by exactly one step.

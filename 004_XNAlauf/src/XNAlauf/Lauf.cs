@@ -456,9 +456,8 @@ namespace XNAlauf
             else
             {
                 // A negative von asks for a random start between 0 and |von|. For example, -10
-                // gives a value in [0, 10). It stays a float and is used as a line count in
-                // ReadList.
-                if (von < 0) von = (float)(_rd.NextDouble() * Math.Abs(von)); //Zufällige Position, wenn von negativ angegeben ist
+                // gives a whole number from 0 to 9, the count of tasks that ReadList skips.
+                if (von < 0) von = (float)Math.Floor(_rd.NextDouble() * Math.Abs(von)); //Zufällige Position, wenn von negativ angegeben ist
             }
          
             if (isVaria)
@@ -934,7 +933,8 @@ namespace XNAlauf
         /// </summary>
         private void ReadCVOR()
         {
-            garralor.CVOR cvor = new garralor.CVOR(strProzess);
+            // A process folder holding a space comes quoted from Commandline; the path has none.
+            garralor.CVOR cvor = new garralor.CVOR(strProzess.Trim('"'));
 
             xRes = cvor.xRes;
             yRes = cvor.yRes;
@@ -1298,7 +1298,7 @@ namespace XNAlauf
             string csa, strq;
             float sw;
             int xi;
-            int LoopLength = 200;
+            int LoopLength = 199;
 
             
             strPath = strInn + listfile.Trim();
@@ -1310,15 +1310,15 @@ namespace XNAlauf
                 //Überlesen der ersten Zeile mit dem Alphaliste
                 file.ReadLine();
 
-                // With isSkip the loop runs the full 200 slots and ignores any variant offset.
+                // With isSkip the loop reads the whole list, up to 199 tasks, and ignores any
+                // variant offset.
                 if (isSkip)
                 {
                     nz = 0;//Variantentraining überspringen.
                 }
                 else
                 {
-                    // von lines are skipped first. For a fractional random von, the loop runs for
-                    // every whole number up to von.
+                    // von lines are skipped first.
                     for (int xk = 1; xk <= von; xk++) //unabhängig ob variant oder nicht die richtige Position suchen
                     {
                         cf.Lweg(file, 1);
@@ -1333,6 +1333,7 @@ namespace XNAlauf
 
                 for (xi = 1; xi <= LoopLength; xi++)
                 {
+                    if (file.EndOfStream) break;
                     if(bis>0)
                     {
                         // A positive bis caps the task count at bis.
