@@ -567,7 +567,8 @@ namespace Akkord
             }
             // Numbers are right-aligned to location.X + xScal(185) by subtracting their width at
             // the drawn scale. For example, a 20-pixel-wide number at 0.45 moves 9 pixels left at
-            // the reference resolution. The rows are 16 reference units apart, from 270 to 334, and match the labels.
+            // the reference resolution. The rows are 16 reference units apart, from 270 to 334,
+            // and match the labels.
             spriteBatch.DrawString(font, Game.Stueck_produziert.ToString(), new Vector2(location.X + xScal(185) - (int)yScaleFloat(skalierung * font.MeasureString(Game.Stueck_produziert.ToString()).X), yScal(270)), new Color(Schriftfarbe), 0, Vector2.Zero, yScaleFloat(skalierung), SpriteEffects.None, 1.0f);
             spriteBatch.DrawString(font, Game.Stueck_ausortiert.ToString(), new Vector2(location.X + xScal(185) - (int)yScaleFloat(skalierung * font.MeasureString(Game.Stueck_ausortiert.ToString()).X), yScal(286)), new Color(Schriftfarbe), 0, Vector2.Zero, yScaleFloat(skalierung), SpriteEffects.None, 1.0f);
             spriteBatch.DrawString(font, Game.Stueck_falsch_aussortiert.ToString(), new Vector2(location.X + xScal(185) - (int)yScaleFloat(skalierung * font.MeasureString(Game.Stueck_falsch_aussortiert.ToString()).X), yScal(302)), new Color(Schriftfarbe), 0, Vector2.Zero, yScaleFloat(skalierung), SpriteEffects.None, 1.0f);
