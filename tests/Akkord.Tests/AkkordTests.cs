@@ -14,7 +14,7 @@ using Xunit;
 namespace AkkordTests
 {
     /// <summary>
-    /// Each test runs Akkord on its own copy of the shipped sample installation (001_Akkord/sample,
+    /// Each test runs Akkord on its own copy of the shipped sample installation (Akkord/sample,
     /// copied beside the tests) as the process folder and current directory, since CVOR's paths
     /// are relative to it. Frames are stepped with RunOneFrame; the game clock is moved on by hand
     /// and keys are held through MonoGame's Keyboard state.

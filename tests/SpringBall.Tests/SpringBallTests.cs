@@ -15,7 +15,7 @@ using Xunit;
 namespace SpringBall.Tests
 {
     /// <summary>
-    /// Runs Ball as Program does, on a copy of 002_SpringBall/sample in a temporary folder (the
+    /// Runs Ball as Program does, on a copy of SpringBall/sample in a temporary folder (the
     /// process folder, so the CVOR paths "./" hold), stepping frames with RunOneFrame. Keys are
     /// held through MonoGame's Keyboard._keys, the paddle through the mouse position or, in the
     /// adaptive subtask (kart bit 14), through Left/Right.
@@ -32,7 +32,7 @@ namespace SpringBall.Tests
         public readonly List<EGameState> States = new List<EGameState>();
 
         static string Sample([CallerFilePath] string me = "") =>
-            Path.Combine(Path.GetDirectoryName(me), "..", "..", "002_SpringBall", "sample");
+            Path.Combine(Path.GetDirectoryName(me), "..", "..", "SpringBall", "sample");
 
         /// <param name="cmd">the fixed columns before the process folder: E-file, k, ksc, maus, nn, nprob</param>
         public Run(string cmd, Action<string> edit = null, string folder = "./")

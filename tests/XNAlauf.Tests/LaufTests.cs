@@ -37,7 +37,7 @@ namespace XNAlauf.Tests
         {
             Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
             dir = Path.Combine(Path.GetTempPath(), "xnalauf-" + Guid.NewGuid().ToString("N")) + "/";
-            string sample = Path.Combine(Path.GetDirectoryName(SourceFile()), "../../004_XNAlauf/sample");
+            string sample = Path.Combine(Path.GetDirectoryName(SourceFile()), "../../XNAlauf/sample");
             foreach (string f in Directory.GetFiles(sample, "*", SearchOption.AllDirectories))
             {
                 string to = dir + Path.GetRelativePath(sample, f);
