@@ -266,8 +266,8 @@ namespace garralor
             // The fit scale uses the requested size (ba, ca), not the grown box. Example: ba 100,
             // ca 30, text 60x20, r 5 gives scalex 1.43 and scaley 1.0, so scale is 1.0; with
             // setsize false the scale stays 1.
-            float scalex = (float)ba / (t_x + 2f * r);
-            float scaley = (float)ca / (t_y + 2f * r);
+            float scalex = ba / (t_x + 2f * r);
+            float scaley = ca / (t_y + 2f * r);
             scale = setsize ? (scalex < scaley ? scalex : scaley) : 1;
 
             // The rect property reports this grown box, replacing the requested size stored by the
@@ -341,16 +341,16 @@ namespace garralor
                     Labelfrm1.CreateLine(new Vector2(i1 + 3, j1 + 3), new Vector2(i2 - 3, j1 + 3));
                     // The dot count comes from the requested width or height, not the grown box,
                     // so a grown box gets sparser dots.
-                    Labelfrm1.SetDottedLines((float)ba / 2f);
+                    Labelfrm1.SetDottedLines(ba / 2f);
                     // Frame2 linker Rand
                     Labelfrm2.CreateLine(new Vector2(i1 + 3, j1 + 3), new Vector2(i1 + 3, j2 - 3));
-                    Labelfrm2.SetDottedLines((float)ca / 2f);
+                    Labelfrm2.SetDottedLines(ca / 2f);
                     // Frame3 unterer Rand
                     Labelfrm3.CreateLine(new Vector2(i1 + 3, j2 - 3), new Vector2(i2 - 3, j2 - 3));
-                    Labelfrm3.SetDottedLines((float)ba / 2f);
+                    Labelfrm3.SetDottedLines(ba / 2f);
                     // Frame4 rechter Rand
                     Labelfrm4.CreateLine(new Vector2(i2 - 3, j1 + 3), new Vector2(i2 - 3, j2 - 3));
-                    Labelfrm4.SetDottedLines((float)ca / 2f);
+                    Labelfrm4.SetDottedLines(ca / 2f);
 
                     Labelfrm1.Colour = Color.Black;
                     Labelfrm2.Colour = Color.Black;
