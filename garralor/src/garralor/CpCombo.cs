@@ -18,10 +18,6 @@ namespace garralor
 		
 		// internal variables
 		private SpriteBatch spriteBatch;
-		/// <summary>
-		/// Row hit areas for the open list hold 20 entries, so LoadContent throws
-		/// IndexOutOfRangeException when more than 20 texts are passed.
-		/// </summary>
 		private SpriteFont font;
 		private string pathtofont;
 		private int x_start;
