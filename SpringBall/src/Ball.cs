@@ -365,9 +365,9 @@ namespace SpringBall
             {
                 // Palette channels are stored as 0..255 and converted to the 0..1 range. For
                 // example, 255 becomes 1.0 and 128 becomes about 0.502.
-                pal[i].X = ((float)(pal64[int.Parse(arrLineValues[i])].X)) / 255;
-                pal[i].Y = ((float)(pal64[int.Parse(arrLineValues[i])].Y)) / 255;
-                pal[i].Z = ((float)(pal64[int.Parse(arrLineValues[i])].Z)) / 255;
+                pal[i].X = pal64[int.Parse(arrLineValues[i])].X / 255;
+                pal[i].Y = pal64[int.Parse(arrLineValues[i])].Y / 255;
+                pal[i].Z = pal64[int.Parse(arrLineValues[i])].Z / 255;
             }
 
 
@@ -535,9 +535,9 @@ namespace SpringBall
 
             // The back buffer follows the monitor's current display mode, not xRes and yRes from
             // CVOR. Text layout is instead scaled against the 640x480 reference resolution.
-            height = (int)graphics.GraphicsDevice.DisplayMode.Height;
-            width = (int)graphics.GraphicsDevice.DisplayMode.Width;
-            ratio = (double)graphics.GraphicsDevice.Adapter.CurrentDisplayMode.AspectRatio;
+            height = graphics.GraphicsDevice.DisplayMode.Height;
+            width = graphics.GraphicsDevice.DisplayMode.Width;
+            ratio = graphics.GraphicsDevice.Adapter.CurrentDisplayMode.AspectRatio;
 
             //Wegen Bildscirmskalierung (y-Verzerrung des Kreises) werden die Variablen yRes and xRes auf die Monitorauflösung
             //in OnLoadContent zugewiesen, hier wurden die Werte aus der ctrout.txt zugewiesen.

@@ -605,9 +605,9 @@ namespace SpringBall
                 {
                     // The ball texture is scaled so its drawn width equals the ball diameter in
                     // screen pixels.
-                    this.spriteBatch.Draw(this._BallTexture, this._BallPosition, null, new Color(pal[ballcolor]), (float)0f, Vector2.Zero, (float)((Convert.ToDouble((int)(2 * this.ballradius)) / Convert.ToDouble(this._BallTexture.Width))), SpriteEffects.None, 0f);
+                    this.spriteBatch.Draw(this._BallTexture, this._BallPosition, null, new Color(pal[ballcolor]), 0f, Vector2.Zero, (float)((Convert.ToDouble(2 * this.ballradius) / Convert.ToDouble(this._BallTexture.Width))), SpriteEffects.None, 0f);
                 }
-                this.spriteBatch.Draw(this._PanelTexture, this._PanelPosition, null, new Color(pal[3]), (float)0f, Vector2.Zero, (float)((Convert.ToDouble(this.racket.Width) / Convert.ToDouble(this._PanelTexture.Width))), SpriteEffects.None, 1f);
+                this.spriteBatch.Draw(this._PanelTexture, this._PanelPosition, null, new Color(pal[3]), 0f, Vector2.Zero, (float)((Convert.ToDouble(this.racket.Width) / Convert.ToDouble(this._PanelTexture.Width))), SpriteEffects.None, 1f);
                 if (this.bBorderline)
                 {
                     this.spriteBatch.Draw(this._BorderTextureL, new Rectangle(0, 0, racket.Height / 2, this.yRes), new Rectangle(0, 0, racketHeight/2, 1), new Color(pal[4]));
@@ -757,9 +757,9 @@ namespace SpringBall
             // Position is computed in closed form from the last bounce point and time since then,
             // rather than by adding steps; that is why every bounce resets xStart, yStart and
             // timeElapsed.
-            xPos = xStart + (int)xScaleFloat((float)(Math.Round((double)(xSpeed * timeElapsed))));
+            xPos = xStart + (int)xScaleFloat((float)(Math.Round(xSpeed * timeElapsed)));
             int num = (int)yScaleFloat((float)(Math.Round(Convert.ToDouble(ySpeed * timeElapsed), MidpointRounding.AwayFromZero)));
-            int num2 = (int)yScaleFloat((float)(Math.Round(Convert.ToDouble((acceleration / 2.0f) * Math.Pow(timeElapsed, 2.0)), MidpointRounding.AwayFromZero)));
+            int num2 = (int)yScaleFloat((float)(Math.Round((acceleration / 2.0f) * Math.Pow(timeElapsed, 2.0), MidpointRounding.AwayFromZero)));
             // Screen y grows downward, so the upward speed term is subtracted and the gravity term
             // added.
             yPos= yStart - num + num2;
@@ -1015,7 +1015,7 @@ namespace SpringBall
             // 1, n1 is 0, so awh1 divides by zero and gives NaN or infinity as floats.
             aw = (float)SumHits * 100 / (nn * maxHits);
             awh1 = (float)(SumHits1 * 100) / (float)(n1 * maxHits);
-            awh2 = (float)((SumHits - SumHits1) * 100) / (float)((nn - n1) * (float)maxHits);
+            awh2 = (float)((SumHits - SumHits1) * 100) / ((nn - n1) * (float)maxHits);
             nr = SumHits;
             fe = (maxHits * nn) - SumHits;
             feh1 = (maxHits * n1) - SumHits1;
@@ -1076,7 +1076,7 @@ namespace SpringBall
         {
             int f = 1;
             int yy = Convert.ToInt32(RefRes.Y);
-            return (int)(_rd.Next(96 / f * wert * yRes / yy));
+            return _rd.Next(96 / f * wert * yRes / yy);
         }
         #endregion
 

@@ -29,8 +29,7 @@ namespace SpringBall
                 //コマンドライン引数を足しあわす(' '区切りの文字列を作る)
                 for (int i = 1; i < args.Length; i++)
                 {
-                    string[] strary = args;
-                    strary[0] += " " + args[i];
+                    args[0] += " " + args[i];
 
                 }
 
