@@ -710,7 +710,7 @@ namespace SpringBall
                 this.Exit();
 
             // currently update only a subset of gamestates dependent on current gamestate
-            EGameState gameState2;
+            EGameState newState;
 
             // Each state's Update returns the next state. Flags from the finishing state are
             // copied before GameState is assigned, because the setter immediately unloads the old
@@ -719,32 +719,32 @@ namespace SpringBall
             {
                 case EGameState.Intro:
 
-                    gameState2 = intro.Update(gameTime);
+                    newState = intro.Update(gameTime);
 
                     // change gamestate if necessary
-                    if (gameState2 != EGameState.Intro)
+                    if (newState != EGameState.Intro)
                     {
                         // This records that the offered practice run was taken up once the intro
                         // is left.
                         bOfferUsed = true;
-                        GameState = gameState2;
+                        GameState = newState;
                     }
 
                     break;
 
                 case EGameState.Trial:
 
-                    gameState2 = trial.Update(gameTime);
+                    newState = trial.Update(gameTime);
 
                     // change gamestate if necessary
-                    if (gameState2 != EGameState.Trial)
+                    if (newState != EGameState.Trial)
                     {
                         bProbe = trial.Probelauf;
 
                         // bCancel must be set before the transition, since a change to Result
                         // passes it to result.Initialize.
                         bCancel = trial.BCanceled;
-                        GameState = gameState2;
+                        GameState = newState;
 
 
 
@@ -754,10 +754,10 @@ namespace SpringBall
 
                 case EGameState.AfterTrial:
 
-                    gameState2 = aftertrial.Update(gameTime);
+                    newState = aftertrial.Update(gameTime);
 
                     // change gamestate if necessary
-                    if (gameState2 != EGameState.AfterTrial)
+                    if (newState != EGameState.AfterTrial)
                     {
 
                         // aftertrial.Instru is recorded in kused. Practice is then turned off, so
@@ -770,46 +770,46 @@ namespace SpringBall
                         bProbe = false;
                         bOffer = false;
 
-                        GameState = gameState2;
+                        GameState = newState;
                     }
 
                     break;
 
                 case EGameState.Game:
 
-                    gameState2 = game.Update(gameTime);
+                    newState = game.Update(gameTime);
 
                     // change gamestate if necessary
-                    if (gameState2 != EGameState.Game)
+                    if (newState != EGameState.Game)
                     {
                         // The cancel flag from the game must be set before the Result state
                         // initialises, because the setter reads it there.
                         bCancel = game.BCancel;
 
-                        GameState = gameState2;
+                        GameState = newState;
                     }
 
                     break;
 
                 case EGameState.End:
-                    gameState2 = end.Update(gameTime);
+                    newState = end.Update(gameTime);
 
                     // change gamestate if necessary
-                    if (gameState2 != EGameState.End)
+                    if (newState != EGameState.End)
                     {
 
-                        GameState = gameState2;
+                        GameState = newState;
                     }
 
                     break;
 
                 case EGameState.Result:
-                    gameState2 = result.Update(gameTime);
+                    newState = result.Update(gameTime);
 
                     // change gamestate if necessary
-                    if (gameState2 != EGameState.Result)
+                    if (newState != EGameState.Result)
                     {
-                        GameState = gameState2;
+                        GameState = newState;
                     }
 
                     break;

@@ -275,7 +275,7 @@ namespace SpringBall
         long v2;
 
         public int t1 { get; set; }
-        float xxx;
+        float bounceSpeed;
 
         int nr;
         int fe;
@@ -369,15 +369,15 @@ namespace SpringBall
             // with this speed less one ySpeedDecrement per hit.
             maxSpeed = (float)Math.Sqrt(2f * acceleration * (yMax - spriteLen) / yScaleFloat(1));
             maxHits = 0;
-            xxx = maxSpeed;
+            bounceSpeed = maxSpeed;
             // maxHits counts how many decrements fit before the bounce speed reaches zero, that
             // is, the most hits one ball can earn. Example: maxSpeed 40 and decrement 10 give 40,
             // 30, 20, 10, 0 as non-negative values, so maxHits = 5. A ySpeedDecrement of zero or
             // less never ends this loop, and maxHits is a divisor in Zwischenabrechnung and
             // Endabrechnung, so it must stay above zero.
-            while (xxx >= 0)
+            while (bounceSpeed >= 0)
             {
-                xxx -= ySpeedDecrement;
+                bounceSpeed -= ySpeedDecrement;
                 maxHits++;
             }
             // ResetVariables must run after maxHits and nn are known, because it derives n1 from
@@ -476,14 +476,14 @@ namespace SpringBall
                 }
                 else
                 {
-                    DateTime v = DateTime.Now;
+                    DateTime waitStart = DateTime.Now;
                     // n is raised once more here, so after the last ball it is nn + 1; the
                     // BallMove guard below then stops because n <= nn fails.
                     n++;
                     Endabrechnung();
                     // Busy wait of about one second before the result state; it blocks the game
                     // thread for that time.
-                    while (DateTime.Now < v + TimeSpan.FromSeconds(1))
+                    while (DateTime.Now < waitStart + TimeSpan.FromSeconds(1))
                     {
                         ballradius++;
                     }
@@ -758,11 +758,11 @@ namespace SpringBall
             // rather than by adding steps; that is why every bounce resets xStart, yStart and
             // timeElapsed.
             xPos = xStart + (int)xScaleFloat((float)(Math.Round(xSpeed * timeElapsed)));
-            int num = (int)yScaleFloat((float)(Math.Round(Convert.ToDouble(ySpeed * timeElapsed), MidpointRounding.AwayFromZero)));
-            int num2 = (int)yScaleFloat((float)(Math.Round((acceleration / 2.0f) * Math.Pow(timeElapsed, 2.0), MidpointRounding.AwayFromZero)));
+            int yRise = (int)yScaleFloat((float)(Math.Round(Convert.ToDouble(ySpeed * timeElapsed), MidpointRounding.AwayFromZero)));
+            int yFall = (int)yScaleFloat((float)(Math.Round((acceleration / 2.0f) * Math.Pow(timeElapsed, 2.0), MidpointRounding.AwayFromZero)));
             // Screen y grows downward, so the upward speed term is subtracted and the gravity term
             // added.
-            yPos= yStart - num + num2;
+            yPos= yStart - yRise + yFall;
 
             // Wall bounce: the ball is pinned to the wall, the current vertical speed is carried
             // over as ySpeed − t·a, and the clock restarts so the trajectory continues from that
