@@ -409,7 +409,7 @@ namespace Akkord
 
             string[] instruSegments = new string[4];
 
-            Font font1 = new System.Drawing.Font("Arial Unicode MS", (float)(22), FontStyle.Regular);
+            Font font1 = new System.Drawing.Font("Arial Unicode MS", 22, FontStyle.Regular);
 
             // Only Korean and Japanese get the pre-rendered GDI text textures below. The licence
             // texture is rendered for every language.
@@ -1098,21 +1098,21 @@ namespace Akkord
                 case 2:
                     // Mode 2 fixes 'A' only when a single variant exists. Otherwise it returns 99
                     // without writing VAR, so the user is asked to choose.
-                    if (g == 1) charVariant = (byte)(65);
+                    if (g == 1) charVariant = 65;
                     else return 99;
                     break;
                 case 3:
-                    charVariant = (byte)(65);
+                    charVariant = 65;
                     break;
                 case 4:
-                    charVariant = (byte)(66);
+                    charVariant = 66;
                     break;
             }
 
             // Letters beyond the last variant wrap back to 'A'. For example, with g = 3, 'D' (68)
             // is greater than 67 and becomes 'A'. Any kva other than 1 to 4 keeps '@', which is
             // written and returned as 0, so TrialVariante becomes -1.
-            if (charVariant > g + 64) charVariant = (byte)(65);
+            if (charVariant > g + 64) charVariant = 65;
             // The VAR slot is 1-based, with 20 slots per k. For example, k = 2 and ksc = 5 give
             // position 25.
             gg = (k - 1) * 20 + ksc;

@@ -241,11 +241,11 @@ namespace Akkord
                 verschub = (int)Math.Max(verschub, pos.X + yScaleFloat(skalierung * strfaelschlichTextSize.Width));
                 verschub = (int)Math.Max(verschub, pos.X + yScaleFloat(skalierung * straufBandbelassenTextSize.Width));
                 verschub = (int)Math.Max(verschub, pos.X + yScaleFloat(skalierung * strdavonfaelschlichTextSize.Width));
-                spriteBatch.DrawString(font, Game.Stueck_produziert.ToString(), new Vector2((float)(verschub + xScal(15)), yScal(270)), new Color(Schriftfarbe), 0, Vector2.Zero, yScaleFloat(skalierung), SpriteEffects.None, 1.0f);
-                spriteBatch.DrawString(font, Game.Stueck_ausortiert.ToString(), new Vector2((float)(verschub + xScal(15)), yScal(286)), new Color(Schriftfarbe), 0, Vector2.Zero, yScaleFloat(skalierung), SpriteEffects.None, 1.0f);
-                spriteBatch.DrawString(font, Game.Stueck_falsch_aussortiert.ToString(), new Vector2((float)(verschub + xScal(15)), yScal(302)), new Color(Schriftfarbe), 0, Vector2.Zero, yScaleFloat(skalierung), SpriteEffects.None, 1.0f);
-                spriteBatch.DrawString(font, Game.Stueck_auf_Band_belassen.ToString(), new Vector2((float)(verschub + xScal(15)), yScal(318)), new Color(Schriftfarbe), 0, Vector2.Zero, yScaleFloat(skalierung), SpriteEffects.None, 1.0f);
-                spriteBatch.DrawString(font, Game.Stueck_falsch_auf_Band_belassen.ToString(), new Vector2((float)(verschub + xScal(15)), yScal(334)), new Color(Schriftfarbe), 0, Vector2.Zero, yScaleFloat(skalierung), SpriteEffects.None, 1.0f);
+                spriteBatch.DrawString(font, Game.Stueck_produziert.ToString(), new Vector2(verschub + xScal(15), yScal(270)), new Color(Schriftfarbe), 0, Vector2.Zero, yScaleFloat(skalierung), SpriteEffects.None, 1.0f);
+                spriteBatch.DrawString(font, Game.Stueck_ausortiert.ToString(), new Vector2(verschub + xScal(15), yScal(286)), new Color(Schriftfarbe), 0, Vector2.Zero, yScaleFloat(skalierung), SpriteEffects.None, 1.0f);
+                spriteBatch.DrawString(font, Game.Stueck_falsch_aussortiert.ToString(), new Vector2(verschub + xScal(15), yScal(302)), new Color(Schriftfarbe), 0, Vector2.Zero, yScaleFloat(skalierung), SpriteEffects.None, 1.0f);
+                spriteBatch.DrawString(font, Game.Stueck_auf_Band_belassen.ToString(), new Vector2(verschub + xScal(15), yScal(318)), new Color(Schriftfarbe), 0, Vector2.Zero, yScaleFloat(skalierung), SpriteEffects.None, 1.0f);
+                spriteBatch.DrawString(font, Game.Stueck_falsch_auf_Band_belassen.ToString(), new Vector2(verschub + xScal(15), yScal(334)), new Color(Schriftfarbe), 0, Vector2.Zero, yScaleFloat(skalierung), SpriteEffects.None, 1.0f);
             }
             else
             {

@@ -280,7 +280,7 @@ namespace Akkord
             TempoWidth = 112; // Balkenbreite
             // 112/8 gives 14 tick positions, each with a top and a bottom line. tempo_frame
             // therefore holds 4 frame lines plus 28 ticks, 32 in total.
-            int nbSticks = (int)(TempoWidth / 8);
+            int nbSticks = TempoWidth / 8;
             int n = 4 + 2 * nbSticks;			// Anzahl der Komponenten
             // The belt and frame lines are built only once per process, because componentsadded is
             // static. Later runs reuse these objects, so later changes to layout or palette do not
@@ -676,11 +676,11 @@ namespace Akkord
             int tempo = Math.Max(4, iSpeed);
             // verschiebt die Drehscheibe je nach Geschwindigkeit um einen festen Soll-Wert über einen Wertebereich
             if (oeffnungsgrad < 1 && aussort_aktiv)
-                oeffnungsgrad += 2 * (float)0.01 * tempo;
+                oeffnungsgrad += 2 * 0.01f * tempo;
             else if (aussort_aktiv)
                 Klappenstatus = Klappe.offen;
             if (oeffnungsgrad > 0 && !aussort_aktiv)
-                oeffnungsgrad -= 2 * (float)0.01 * tempo;
+                oeffnungsgrad -= 2 * 0.01f * tempo;
             else if (!aussort_aktiv)
                 Klappenstatus = Klappe.geschlossen; // Endwertabfrage
             // Closing can overshoot below 0, so it is clamped here. Opening can end slightly above
@@ -700,14 +700,14 @@ namespace Akkord
             spriteBatch.Draw(aussortTexture, new Rectangle(xScal(iMid - 58), yScal(327) + xScal(2), xScal(116)+1, yScal(32) - xScal(4)+1),
                 new Rectangle(0, 0, 116, 28), c, 0.0f, Vector2.Zero, SpriteEffects.None, 0f);
             // Geschwindigkeitsbalken im Balken unter Sortierfenster
-            spriteBatch.Draw(aussortTexture, new Rectangle(xScal(TempoLeft + (int)iSpeed * 8 - 2), yScal(339), xScal(4), yScal(8)),
+            spriteBatch.Draw(aussortTexture, new Rectangle(xScal(TempoLeft + iSpeed * 8 - 2), yScal(339), xScal(4), yScal(8)),
 				new Rectangle(0, 0, 8, 8), new Color(pal[2]), 0.0f, Vector2.Zero, SpriteEffects.None, 0f);
 			// Rollen links
 			int g = iMid - groesseFalltuer / 2;
 			while (g > 0)
 			{
 				spriteBatch.Draw(rolleTexture, new Rectangle(xScal(g), yScal(239 + groesseRolle / 2), yScal(groesseRolle), yScal(groesseRolle)),
-					new Rectangle(0, 0, 32, 32), new Color(pal[2]), rotation + (float)g * 0.2f, new Vector2(16.0f, 16.0f), SpriteEffects.None, 1f);
+					new Rectangle(0, 0, 32, 32), new Color(pal[2]), rotation + g * 0.2f, new Vector2(16.0f, 16.0f), SpriteEffects.None, 1f);
 				g -= groesseFalltuer;
 			}
 			// Rollen rechts
@@ -715,7 +715,7 @@ namespace Akkord
 			while (g < RefRes.X)
 			{
 				spriteBatch.Draw(rolleTexture, new Rectangle(xScal(g), yScal(239 + groesseRolle / 2), yScal(groesseRolle), yScal(groesseRolle)),
-					new Rectangle(0, 0, 32, 32), new Color(pal[2]), rotation + (float)g * 0.1f, new Vector2(16.0f, 16.0f), SpriteEffects.None, 1f);
+					new Rectangle(0, 0, 32, 32), new Color(pal[2]), rotation + g * 0.1f, new Vector2(16.0f, 16.0f), SpriteEffects.None, 1f);
 				g += groesseFalltuer;
 			}
 			// Klappe
@@ -741,7 +741,7 @@ namespace Akkord
                     Vector2.Zero, yScaleFloat(skalierung), SpriteEffects.None, 1f);
                 spriteBatch.DrawString(font, StrMusterOK, new Vector2(xScal(iMid) - yScaleFloat(skalierung * font.MeasureString(StrMusterOK).X / 2 + 1), yScal(92) + yScaleFloat(skalierung * font.LineSpacing / 2)), new Color(pal[1]), 0f,
                     Vector2.Zero, yScaleFloat(skalierung), SpriteEffects.None, 1f);
-                spriteBatch.DrawString(font, "sec", new Vector2(xScal(19 + (int)((bForward ? 96 : 76) / 2)) - (int)yScaleFloat(skalierung * font.MeasureString("sec").X / 2 + 1),
+                spriteBatch.DrawString(font, "sec", new Vector2(xScal(19 + (bForward ? 96 : 76) / 2) - (int)yScaleFloat(skalierung * font.MeasureString("sec").X / 2 + 1),
                     yScal(322) - yScaleFloat(skalierung * font.LineSpacing)), new Color(pal[1]), 0f, 
                     Vector2.Zero, yScaleFloat(skalierung), SpriteEffects.None, 1f);
                 spriteBatch.DrawString(font, TempoText, new Vector2(xScal(TempoMid) - (int)yScaleFloat(skalierung * font.MeasureString(TempoText).X / 2 + 1), yScal(322) - yScaleFloat(skalierung * font.LineSpacing)), new Color(pal[1]), 0f,
@@ -777,7 +777,7 @@ namespace Akkord
                 spriteBatch.Draw(strMusterOKTexture, new Vector2(xScal(iMid) - yScaleFloat(skalierung * strMusterOKTextSize.Width / 2 + 1), yScal(92) + yScaleFloat(skalierung * strMusterOKTextSize.Height / 2)),
                     new Rectangle(0, 0, (int)strMusterOKTextSize.Width, (int)strMusterOKTextSize.Height), new Color(pal[1]), 0f,
                     Vector2.Zero, yScaleFloat(skalierung), SpriteEffects.None, 1f);
-                spriteBatch.DrawString(font, "sec", new Vector2(xScal(19 + (int)((bForward ? 96 : 76) / 2)) - (int)yScaleFloat(skalierung * font.MeasureString("sec").X / 2 + 1), yScal(322) - yScaleFloat(skalierung * font.LineSpacing)), new Color(pal[1]), 0f,
+                spriteBatch.DrawString(font, "sec", new Vector2(xScal(19 + (bForward ? 96 : 76) / 2) - (int)yScaleFloat(skalierung * font.MeasureString("sec").X / 2 + 1), yScal(322) - yScaleFloat(skalierung * font.LineSpacing)), new Color(pal[1]), 0f,
                     Vector2.Zero, yScaleFloat(skalierung), SpriteEffects.None, 1f);
                 spriteBatch.Draw(strTempoTexture, new Vector2(xScal(TempoMid) - (int)yScaleFloat(skalierung * strTempoTextSize.Width / 2 + 1), yScal(322) - yScaleFloat(skalierung * strTempoTextSize.Height)),
                     new Rectangle(0, 0, (int)strTempoTextSize.Width, (int)strTempoTextSize.Height), new Color(pal[1]), 0f,
@@ -852,7 +852,7 @@ namespace Akkord
             if (Band[5] == 0) // Wird ein Objekt aussortiert, bleibt das Sortierungsergebnis im Aussortierfeld zu sehen
             {
                 spriteBatch.Draw(produktTexture, new Vector2(xScal(iMid), yScal(260)),
-                    new Rectangle((int)(((int)sortouttyp - 1) * ItemSize.X), produkt * (int)(ItemSize.Y + 1), (int)ItemSize.X, (int)ItemSize.Y),
+                    new Rectangle((int)((sortouttyp - 1) * ItemSize.X), produkt * (int)(ItemSize.Y + 1), (int)ItemSize.X, (int)ItemSize.Y),
                         Color.White, 0.0f, new Vector2(ItemSize.X / 2, 0), xScaleFloat(1), SpriteEffects.None, 0f);
             }
             // Only slot 5 can set vomBandnehmen, and only once its item has crossed the flap
@@ -881,7 +881,7 @@ namespace Akkord
                     if (Band[bandpos] > 0) // unsortiert
                     {
                         spriteBatch.Draw(produktTexture, new Vector2((int)tx, yScal(240 - groesseRolle / 2)),
-                            new Rectangle(((int)Band[bandpos] - 1) * (int)ItemSize.X, produkt * (int)(ItemSize.Y + 1), (int)ItemSize.X, (int)ItemSize.Y),
+                            new Rectangle((Band[bandpos] - 1) * (int)ItemSize.X, produkt * (int)(ItemSize.Y + 1), (int)ItemSize.X, (int)ItemSize.Y),
                                 Color.White, 0.0f, new Vector2(ItemSize.X / 2, ItemSize.Y), xScaleFloat(1), SpriteEffects.None, 0f);
                     }
                 }
@@ -997,13 +997,13 @@ namespace Akkord
         void increaseSpeed()
         {
             if (iSpeed < maxSpeed)
-                iSpeed = (int)(iSpeed + 1);
+                iSpeed = iSpeed + 1;
         }
 
         void decreaseSpeed()
         {
             if (iSpeed > 1)
-                iSpeed = (int)(iSpeed - 1);
+                iSpeed = iSpeed - 1;
         }
 
         void aussortieren()

@@ -139,8 +139,8 @@ namespace Akkord
                             // takes about 53 frames, and drifts back 0.5 per frame while tipping.
                             if (rotation < 1.5708)
                             {
-                                xpos -= (float)0.5;
-                                rotation += (float)0.03;
+                                xpos -= 0.5f;
+                                rotation += 0.03f;
                             }
                             // The product shrinks by 0.05 per frame once it is 65 units below the
                             // belt. origin_gesetzt keeps the rejection count and the origin shift
@@ -181,8 +181,8 @@ namespace Akkord
                             ypos = (float)(y_Fliessband * yscal + (yscal * 9.81f / 2f * Math.Pow(8 * (gameTime.TotalGameTime.TotalMilliseconds - fallstartzeit) / 1000, 2)));
                             if (rotation > -1.5708)
                             {
-                                xpos -= (float)0.5;
-                                rotation -= (float)0.03;
+                                xpos -= 0.5f;
+                                rotation -= 0.03f;
                             }
                             if (ypos > yscal * (y_Fliessband + 65) && schrumpf > 0)
                             {
@@ -285,8 +285,8 @@ namespace Akkord
                             ypos = (float)(y_Fliessband * yscal + (yscal * 9.81f / 2f * Math.Pow(8 * (gameTime.TotalGameTime.TotalMilliseconds - fallstartzeit) / 1000, 2)));
                             if (rotation > -1.5708)
                             {
-                                xpos -= (float)0.5;
-                                rotation -= (float)0.03;
+                                xpos -= 0.5f;
+                                rotation -= 0.03f;
                             }
                             if (ypos > yscal * (y_Fliessband + 65) && schrumpf > 0)
                             {
@@ -320,8 +320,8 @@ namespace Akkord
                             ypos = (float)(y_Fliessband * yscal + (yscal * 9.81f / 2f * Math.Pow(8 * (gameTime.TotalGameTime.TotalMilliseconds - fallstartzeit) / 1000, 2)));
                             if (rotation < 1.5708)
                             {
-                                xpos -= (float)0.5;
-                                rotation += (float)0.03;
+                                xpos -= 0.5f;
+                                rotation += 0.03f;
                             }
                             if (ypos > yscal * (y_Fliessband + 65) && schrumpf > 0)
                             {

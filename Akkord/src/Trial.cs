@@ -969,7 +969,7 @@ namespace Akkord
                             (this.graphics.GraphicsDevice.DisplayMode.Width / 2)
                             - this.yScaleFloat((this.sizeF / 2f) * this.VariantenTextSize.Width / 2), 
                             this.yScal(360)), 
-                        new Microsoft.Xna.Framework.Rectangle?(new Microsoft.Xna.Framework.Rectangle(0, 0, this.yScal(640), this.yScal(25))), 
+                        new Microsoft.Xna.Framework.Rectangle(0, 0, this.yScal(640), this.yScal(25)), 
                         Color.White, 
                         0f, 
                         Vector2.Zero, 
@@ -985,7 +985,7 @@ namespace Akkord
                             (this.graphics.GraphicsDevice.DisplayMode.Width / 2)
                             - this.yScaleFloat((this.sizeF / 2f) * this.TrialTextSize.Width), 
                             this.yScal(400)), 
-                        new Microsoft.Xna.Framework.Rectangle?(new Microsoft.Xna.Framework.Rectangle(0, 0, this.yScal(640), this.yScal(25))), 
+                        new Microsoft.Xna.Framework.Rectangle(0, 0, this.yScal(640), this.yScal(25)), 
                         Color.White, 
                         0f, 
                         Vector2.Zero, 
@@ -1064,12 +1064,11 @@ namespace Akkord
                     new Vector2(
                         5, 
                         this.graphics.GraphicsDevice.DisplayMode.Height - ((int)this.LizenzTextSize.Height * 2)), 
-                    new Microsoft.Xna.Framework.Rectangle?(
-                        new Microsoft.Xna.Framework.Rectangle(
-                            0, 
-                            0, 
-                            (int)this.LizenzTextSize.Width + 1, 
-                            (int)this.LizenzTextSize.Height + 1)), 
+                    new Microsoft.Xna.Framework.Rectangle(
+                        0, 
+                        0, 
+                        (int)this.LizenzTextSize.Width + 1, 
+                        (int)this.LizenzTextSize.Height + 1), 
                     Color.Black, 
                     0f, 
                     Vector2.Zero, 
