@@ -1074,8 +1074,7 @@ namespace Akkord
             // "/" in text 10 is replaced by the shift length. For example, "/ s" becomes "150 s".
             // Slot 0 of csaInstructionLine is never filled, and slot 1 is the one added to the
             // instruction.
-            string Strzeit = " " + csaText[10].Replace("/", totaltime.ToString());
-            j++; this.csaInstructionLine[j] = Strzeit;
+            j++; this.csaInstructionLine[j] = " " + csaText[10].Replace("/", totaltime.ToString());
             j++; this.csaInstructionLine[j] = "*";
         }
         

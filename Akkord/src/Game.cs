@@ -242,12 +242,9 @@ namespace Akkord
             speedupPressed = false;
             sortoutPressed = false;
             pathtofont = ContentsubDir + "ButtonFont";
-            int Unicode2 = Convert.ToInt32("0x2193", 16);
-            int Unicode3 = Convert.ToInt32("0x2190", 16);
-            int Unicode4 = Convert.ToInt32("0x2192", 16);
-            char arrowdown = (char)Unicode2;
-            char arrowleft = (char)Unicode3;
-            char arrowright = (char)Unicode4;
+            char arrowdown = (char)Convert.ToInt32("0x2193", 16);
+            char arrowleft = (char)Convert.ToInt32("0x2190", 16);
+            char arrowright = (char)Convert.ToInt32("0x2192", 16);
             // Buttons zur Veränderung der Geschwindigkeit und zum Aussortieren
             skalierung = 0.45f;
             height = yScaleFloat(skalierung * buttonfont.LineSpacing) * 2;
@@ -523,23 +520,20 @@ namespace Akkord
             // Abfragen auf Klickposition
             if (BAbbruchbutton)
             {
-                Rectangle cbut = cancelbutton.rect;
-                if (cbut.Contains(new Point(mouse_x, mouse_y)) && clicked)
+                if (cancelbutton.rect.Contains(new Point(mouse_x, mouse_y)) && clicked)
                 {
                     cancelbutton.Pressed = true;
                     bCancel = true;
                     return Abbruch();
                 }
             }
-            Rectangle sptup = speedup.rect;
-            Rectangle dsptup = speeddown.rect;
-            if (sptup.Contains(new Point(mouse_x, mouse_y)) && clicked && !speedupPressed)
+            if (speedup.rect.Contains(new Point(mouse_x, mouse_y)) && clicked && !speedupPressed)
             {
                 speedupPressed = true;
                 speedup.Pressed = true;
                 increaseSpeed();
             }
-            else if (dsptup.Contains(new Point(mouse_x, mouse_y)) && clicked && !speeddownPressed)
+            else if (speeddown.rect.Contains(new Point(mouse_x, mouse_y)) && clicked && !speeddownPressed)
             {
                 speeddownPressed = true;
                 speeddown.Pressed = true;
