@@ -1085,7 +1085,7 @@ namespace Akkord
         private int CheckVariant()
         {
             byte charVariant = 64;
-            int gg;
+            int location;
 
             switch (kva)
             {
@@ -1114,9 +1114,9 @@ namespace Akkord
             if (charVariant > g + 64) charVariant = 65;
             // The VAR slot is 1-based, with 20 slots per k. For example, k = 2 and ksc = 5 give
             // position 25.
-            gg = (k - 1) * 20 + ksc;
+            location = (k - 1) * 20 + ksc;
 
-            WriteVar(gg, charVariant);
+            WriteVar(location, charVariant);
             return (charVariant - 64);
         }
         private byte ReadVAR(int location)
@@ -1278,12 +1278,12 @@ namespace Akkord
         /// <summary>
         /// Returns the value, but at least 1
         /// </summary>
-        private int fnnonul(int xxx)
+        private int fnnonul(int value)
         {
             // This maps every value below 1 to 1. For example, 0 and -5 both give 1, and 7 stays
             // 7.
-            if (xxx < 1) { return 1; }
-            else { return xxx; };
+            if (value < 1) { return 1; }
+            else { return value; };
         }
     }
 }
