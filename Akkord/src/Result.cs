@@ -21,8 +21,8 @@ namespace Akkord
         string strFilename;
         string strKkv;
         string strAdp;
-        string strEW; // Einwilligung
-        string strEWT; // Tatsache der Einwilligung
+        string strEW; // right items per interval, comma separated
+        string strEWT; // wrong items per interval, comma separated
 
         // Sonstige
         float aw;
@@ -306,7 +306,7 @@ namespace Akkord
             // session.
             writer.Write("\"{0}\",{1:d}", "e", ncancel);
             writer.WriteLine("");
-            // Both consent strings go out unquoted and with no separator between them. Any
+            // Both interval strings go out unquoted and with no separator between them. Any
             // delimiters must already be inside the strings.
             writer.Write(strEW);
             writer.Write(strEWT);
