@@ -131,7 +131,7 @@ namespace garralor
         /// caption starting with "5".
         /// </summary>
         public bool CheckButtonText(string ButtonText, Microsoft.Xna.Framework.Input.Keys gedrueckteTaste)
-        { string gTastelow = ((Microsoft.Xna.Framework.Input.Keys)gedrueckteTaste).ToString().ToLower();
+        { string gTastelow = gedrueckteTaste.ToString().ToLower();
           string ButtonTextlow = ButtonText.Substring(0, 1).ToLower();
             if (ButtonTextlow == gTastelow) { return true; }
             if (("d" + ButtonTextlow == gTastelow) || ("numpad" + ButtonTextlow == gTastelow)) { return true; }
