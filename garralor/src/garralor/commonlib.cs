@@ -106,8 +106,8 @@ namespace garralor
         { return (int)Math.Round((float)wert * yRes / refres.Y, MidpointRounding.AwayFromZero); }
 
         /// <summary>
-        /// Matching ignores case. Codes not listed here, including the default when no language is
-        /// given and an empty string, fall through to 437.
+        /// Matching ignores case. The default "us" gives 858. Codes not listed here, an empty
+        /// string included, fall through to 437.
         /// </summary>
         public int getCodepage(string language = "us")
         { if (language.ToUpper() == "US") { return 858; }
@@ -344,7 +344,7 @@ namespace garralor
 
         /// <summary>
         /// Texts are taken by absolute line position. Lines 1-7 are direct, then line 25, line 30,
-        /// lines 71-74, and lines 76-78. The rest are skipped, so inserting a line shifts every
+        /// lines 71-74, and lines 76-84. The rest are skipped, so inserting a line shifts every
         /// later field.
         /// </summary>
         public void ReadPRB(string filename, int codepage)
@@ -478,8 +478,8 @@ namespace garralor
 
         /// <summary>
         /// Reads every line, and the last matching line wins. The language is compared against the
-        /// uppercased first field, so lang must already be uppercase to match. Each line needs
-        /// three comma fields or the read throws.
+        /// uppercased first field, so lang must already be uppercase to match. A matching line
+        /// needs three comma fields or the read throws.
         /// </summary>
         public void ReadCharset(string filename, string lang)
         {   using (System.IO.StreamReader file = new System.IO.StreamReader(filename))
