@@ -1175,9 +1175,9 @@ namespace XNAlauf
             // The sign carries the outcome: vn is the attempt count for this item, positive when
             // it was solved and negative when it was not. For example, three attempts ending
             // unsolved are stored as "-3,".
-            int ndummy = vn;
-            if (!richtig) { ndummy = -vn; }
-            strEW = strEW + string.Format(CultureInfo.InvariantCulture, "{0:D},", ndummy);
+            int vnSigned = vn;
+            if (!richtig) { vnSigned = -vn; }
+            strEW = strEW + string.Format(CultureInfo.InvariantCulture, "{0:D},", vnSigned);
             
             strEWno = strEWno + string.Format(CultureInfo.InvariantCulture, "{0:F6},", z[N]);
 

@@ -31,7 +31,7 @@ namespace XNAlauf
         void Initialize();
         EGameState Update(GameTime gameTime);
         void Draw(GameTime gameTime);
-        void Unload(Lauf akkord);
+        void Unload(Lauf lauf);
         void LoadContent(ContentManager content, GraphicsDevice graphicsdevice);
     }
 }

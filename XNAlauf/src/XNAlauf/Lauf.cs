@@ -1518,9 +1518,9 @@ namespace XNAlauf
                 // Only the one character at this position is replaced, and the rest of the file is
                 // written back unchanged.
                 readyfile = readyfile.Substring(0, location-1) + Convert.ToChar(wert).ToString() + readyfile.Substring(location);
-                StreamWriter file1 = new StreamWriter(strPath);
-                file1.Write(readyfile);
-                file1.Close();
+                StreamWriter writer = new StreamWriter(strPath);
+                writer.Write(readyfile);
+                writer.Close();
                 
                 
             }
