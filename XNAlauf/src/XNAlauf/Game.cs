@@ -380,10 +380,7 @@ namespace XNAlauf
             // and character 8 removes the last character.
             if (e.Character >= 32)
             {
-                KeyboardState keystate1 = Keyboard.GetState();
-
-
-                if (!keystate1.IsKeyDown(Keys.LeftControl))
+                if (!Keyboard.GetState().IsKeyDown(Keys.LeftControl))
                 {
                     if (!Keyboard.GetState().IsKeyDown(Keys.RightControl))
                     {
@@ -445,8 +442,7 @@ namespace XNAlauf
 
         private string editText(String text)
         {
-            String temp = text.Replace("\n", " ");
-            return temp;
+            return text.Replace("\n", " ");
         }
 
         private void newquestion(int question)
