@@ -285,7 +285,7 @@ namespace XNAlauf
             {
 
                 cpcombo = new CpCombo(lauf, ContentsubDir + "ButtonFont", keyboardid, graphics.GraphicsDevice.DisplayMode.Width - yScal(15) - yScal(20),
-                    graphics.GraphicsDevice.DisplayMode.Height - yScal(15) - yScal(20), (float)yScal(20), (float)yScal(30), (float)yScal(2), lauf.isTouch);
+                    graphics.GraphicsDevice.DisplayMode.Height - yScal(15) - yScal(20), yScal(20), yScal(30), yScal(2), lauf.isTouch);
                 cpcombo.Cursor = comboCursor;
                 cpcombo.Visible = false;
                 lauf.Components.Add(cpcombo);
@@ -342,10 +342,10 @@ namespace XNAlauf
             TempoTop = TempoLefty + 12;
 
             tempo_frame = new garralor.Cpline[anzahlFrameKomp];
-            tempo_frame[0] = new garralor.Cpline(lauf, xScal(TempoLeftx), yScal(TempoLefty), xScal(TempoLeftx + TempoWidth), yScal(TempoLefty), new Color(pal[1]), (float)yScal(1));
-            tempo_frame[1] = new garralor.Cpline(lauf, xScal(TempoLeftx), yScal(TempoLefty), xScal(TempoLeftx), yScal(TempoLefty + TempoHeight), new Color(pal[1]), (float)yScal(1));
-            tempo_frame[2] = new garralor.Cpline(lauf, xScal(TempoLeftx), yScal(TempoLefty + TempoHeight), xScal(TempoLeftx + TempoWidth), yScal(TempoLefty + TempoHeight), new Color(pal[1]), (float)yScal(1));
-            tempo_frame[3] = new garralor.Cpline(lauf, xScal(TempoLeftx + TempoWidth), yScal(TempoLefty), xScal(TempoLeftx + TempoWidth), yScal(TempoLefty + TempoHeight), new Color(pal[1]), (float)yScal(1));
+            tempo_frame[0] = new garralor.Cpline(lauf, xScal(TempoLeftx), yScal(TempoLefty), xScal(TempoLeftx + TempoWidth), yScal(TempoLefty), new Color(pal[1]), yScal(1));
+            tempo_frame[1] = new garralor.Cpline(lauf, xScal(TempoLeftx), yScal(TempoLefty), xScal(TempoLeftx), yScal(TempoLefty + TempoHeight), new Color(pal[1]), yScal(1));
+            tempo_frame[2] = new garralor.Cpline(lauf, xScal(TempoLeftx), yScal(TempoLefty + TempoHeight), xScal(TempoLeftx + TempoWidth), yScal(TempoLefty + TempoHeight), new Color(pal[1]), yScal(1));
+            tempo_frame[3] = new garralor.Cpline(lauf, xScal(TempoLeftx + TempoWidth), yScal(TempoLefty), xScal(TempoLeftx + TempoWidth), yScal(TempoLefty + TempoHeight), new Color(pal[1]), yScal(1));
 
             for (int i = 0; i < anzahlStriche; i++)
             {
@@ -507,9 +507,9 @@ namespace XNAlauf
             }
             else
             {
-                if ((float)versatz / (float)laenge * 100f > benoetigt)
+                if ((float)versatz / laenge * 100f > benoetigt)
                 {
-                    benoetigt = (float)versatz / (float)laenge * 100f;
+                    benoetigt = (float)versatz / laenge * 100f;
                 }
             }
             if (N <= NN)
@@ -646,7 +646,7 @@ namespace XNAlauf
                     {
                         if (gezeigteBuchstaben < csaVorgabe[Fragennummer].Length)
                         {
-                            gezeigteBuchstaben = Math.Max(0, Math.Min(csaVorgabe[Fragennummer].Length, (int)((float)versatz / (float)(font.MeasureString(editText(csaVorgabe[Fragennummer])).X) * csaVorgabe[Fragennummer].Length)));
+                            gezeigteBuchstaben = Math.Max(0, Math.Min(csaVorgabe[Fragennummer].Length, (int)((float)versatz / font.MeasureString(editText(csaVorgabe[Fragennummer])).X * csaVorgabe[Fragennummer].Length)));
                         }
                     }
                 }
@@ -835,7 +835,7 @@ namespace XNAlauf
                 {
                     // A click opens the input only after some of the text has been shown, which
                     // means the rounded share must be at least 1 percent.
-                    if ((int)((isasian ? (float)versatz / strLauftextTextSize.Width : (float)versatz / (float)laenge) * 100) > 0)
+                    if ((int)((isasian ? (float)versatz / strLauftextTextSize.Width : (float)versatz / laenge) * 100) > 0)
                     {
                         if (isasian && new Rectangle((int)(graphics.GraphicsDevice.DisplayMode.Width / 2f - yScaleFloat(0.7f) * strAnweisungTextSize.Width / 2), (int)(graphics.GraphicsDevice.DisplayMode.Height - yScaleFloat(0.7f) * strAnweisungTextSize.Height * 1.5f), (int)strAnweisungTextSize.Width, (int)strAnweisungTextSize.Height).Contains(new Point(mouse_x, mouse_y)))
                         {
@@ -934,7 +934,7 @@ namespace XNAlauf
             eingabe.Draw(gameTime);
             float scalecoefsmall = yScaleFloat(0.7f);
             float scalecoefverysmall = yScaleFloat(0.5f);
-            float scale = yScaleFloat((float)FontLaufHeight / (float)font.LineSpacing);
+            float scale = yScaleFloat((float)FontLaufHeight / font.LineSpacing);
             graphicsdevice.Clear(new Color(pal[0]));
 
             // Draw the sprite.
@@ -945,7 +945,7 @@ namespace XNAlauf
                 {
                     // In scrolling mode for Asian text, the prerendered strip starts at the right
                     // screen edge and slides left by the scaled offset.
-                    spriteBatch.Draw(strLauftextTexture, new Vector2((int)xRes, (int)(yRes / 2f - strLauftextTextSize.Height / 2)),
+                    spriteBatch.Draw(strLauftextTexture, new Vector2(xRes, (int)(yRes / 2f - strLauftextTextSize.Height / 2)),
                   new Rectangle(0, 0, (int)strLauftextTextSize.Width, (int)strLauftextTextSize.Height), new Color(pal[2]),
                   0, new Vector2(versatz * 1920 / strLauftextTextSize.Width, 0), FontLaufHeight / 40f * yScaleFloat(strLauftextTextSize.Width / 3840), SpriteEffects.None, 0);
                 }
@@ -981,8 +981,8 @@ namespace XNAlauf
             {
                 if (bDX)
                 {
-                    spriteBatch.DrawString(font, editText(csaVorgabe[Fragennummer]), new Vector2((int)xposition, yRes / 2f - scale * font.LineSpacing / 2), new Color(pal[2]),
-                   0, new Vector2((int)versatz, 0), scale, SpriteEffects.None, 0);
+                    spriteBatch.DrawString(font, editText(csaVorgabe[Fragennummer]), new Vector2(xposition, yRes / 2f - scale * font.LineSpacing / 2), new Color(pal[2]),
+                   0, new Vector2(versatz, 0), scale, SpriteEffects.None, 0);
                 }
                 else
                 {
@@ -1122,7 +1122,7 @@ namespace XNAlauf
 
             if (showLicence)
             {
-                spriteBatch.Draw(Lizenztexture, new Vector2(5, (int)(graphics.GraphicsDevice.DisplayMode.Height - (int)LizenzTextSize.Height * 2)),
+                spriteBatch.Draw(Lizenztexture, new Vector2(5, graphics.GraphicsDevice.DisplayMode.Height - (int)LizenzTextSize.Height * 2),
             new Rectangle(0, 0, (int)LizenzTextSize.Width + 1, (int)LizenzTextSize.Height + 1), Color.White, 0, Vector2.Zero, graphics.GraphicsDevice.DisplayMode.Width / LizenzTextSize.Width, SpriteEffects.None, 0);
 
             }
@@ -1206,12 +1206,12 @@ namespace XNAlauf
         {
             // The second-half score takes errors as fe - feh1, counting only those made after the
             // halfway snapshot. It still divides by the full NN, just as the first half does.
-            awh2 = (float)(100 - t2 / (float)(NN - n1) - (float)((fe - feh1) * 10) / (float)NN);
+            awh2 = (float)(100 - t2 / (float)(NN - n1) - (float)((fe - feh1) * 10) / NN);
 
             z2 = (float)(t2 / (NN - n1));
             // ts is turned from a sum into a mean here, so aw below uses the mean over all items.
             ts = ts / NN;
-            aw = (float)(100 - ts - (float)(fe * 10) / (float)NN);
+            aw = (float)(100 - ts - (float)(fe * 10) / NN);
             iss = (int)cf.fntonum("b011100000111");
         }
 

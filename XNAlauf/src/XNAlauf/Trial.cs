@@ -554,7 +554,7 @@ namespace XNAlauf {
            
             if (showLicence) {
                 // The licence line is scaled so its measured width fills the screen width.
-                spriteBatch.Draw(this.Lizenztexture, new Vector2(5, graphics.GraphicsDevice.DisplayMode.Height - ((int)LizenzTextSize.Height*2)), new Rectangle(0, 0, (int)LizenzTextSize.Width + 1, (int)LizenzTextSize.Height + 1), Color.Black, 0.0f, Vector2.Zero, (graphics.GraphicsDevice.DisplayMode.Width / (float)LizenzTextSize.Width), SpriteEffects.None, 0.0f);
+                spriteBatch.Draw(this.Lizenztexture, new Vector2(5, graphics.GraphicsDevice.DisplayMode.Height - ((int)LizenzTextSize.Height*2)), new Rectangle(0, 0, (int)LizenzTextSize.Width + 1, (int)LizenzTextSize.Height + 1), Color.Black, 0.0f, Vector2.Zero, (graphics.GraphicsDevice.DisplayMode.Width / LizenzTextSize.Width), SpriteEffects.None, 0.0f);
             }
 
             spriteBatch.End();
