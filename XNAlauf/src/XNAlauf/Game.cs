@@ -727,15 +727,15 @@ namespace XNAlauf
                             eingetippt = eingabe.text.Trim();
                         }
 
-                        foreach (string z in Loesungswort)
+                        foreach (string loesung in Loesungswort)
                         {
                             if (sigCHARS > 0)
                             {
-                                strrichtig = z.Trim().Substring(0, Math.Min(z.Trim().Length, sigCHARS));
+                                strrichtig = loesung.Trim().Substring(0, Math.Min(loesung.Trim().Length, sigCHARS));
                             }
                             else
                             {
-                                strrichtig = z.Trim();
+                                strrichtig = loesung.Trim();
                             }
 
                             if (strrichtig.ToUpper() == eingetippt.ToUpper())

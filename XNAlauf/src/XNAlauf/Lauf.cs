@@ -966,25 +966,25 @@ namespace XNAlauf
         /// </summary>
         private void ReadPRB()
         {
-            garralor.PRB strPRB = new garralor.PRB(strInn, Codepage);
+            garralor.PRB prb = new garralor.PRB(strInn, Codepage);
 
-            strPrb = strPRB.strPrb;
-            strPrbw = strPRB.strPrbw;
-            strPrbe = strPRB.strPrbe;
-            strJa = strPRB.strJa;
-            strNein = strPRB.strNein;
-            strRichtig = strPRB.strRichtig;
-            strFalsch = strPRB.strFalsch;
-            strWelvar = strPRB.strWelvar;
-            strBW = strPRB.strBW;
-            strWeiter = strPRB.strWeiter;
-            strWeiterCaption = strPRB.strWeiterCaption;
-            strWeiterKeys = strPRB.strWeiterKeys;
-            strInstruct = strPRB.strInstruct;
-            strInochmal = strPRB.strInochmal;
-            strStarteUeb = strPRB.strStarteUeb;
-            strOK = strPRB.strOK;
-            strEnter = strPRB.strEnter;
+            strPrb = prb.strPrb;
+            strPrbw = prb.strPrbw;
+            strPrbe = prb.strPrbe;
+            strJa = prb.strJa;
+            strNein = prb.strNein;
+            strRichtig = prb.strRichtig;
+            strFalsch = prb.strFalsch;
+            strWelvar = prb.strWelvar;
+            strBW = prb.strBW;
+            strWeiter = prb.strWeiter;
+            strWeiterCaption = prb.strWeiterCaption;
+            strWeiterKeys = prb.strWeiterKeys;
+            strInstruct = prb.strInstruct;
+            strInochmal = prb.strInochmal;
+            strStarteUeb = prb.strStarteUeb;
+            strOK = prb.strOK;
+            strEnter = prb.strEnter;
         }
         private void Read_PAL64()
         {
@@ -1545,11 +1545,11 @@ namespace XNAlauf
                 {                  
                     string str = file.ReadLine();
                     if (str == "*") break;
-                    string[] description = str.Split(',');
-                    string desc = description[0].Trim('"');
+                    string[] fields = str.Split(',');
+                    string desc = fields[0].Trim('"');
                     // The list gives the short hex ID, and four zeros are added in front, as in
                     // the constructor. More than 20 lines overflow KeyBoardID.
-                    string kbl = "0000"+description[1].Trim('"');
+                    string kbl = "0000"+fields[1].Trim('"');
                     KeyBoardID[i, 0] = desc;
                     KeyBoardID[i,1] =kbl;
                     i++;
