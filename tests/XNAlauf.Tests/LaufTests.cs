@@ -313,11 +313,58 @@ namespace XNAlauf.Tests
             Touch(combo.rect);                                          // opens the list
             Rectangle row = ((Rectangle[])Field(combo, "combotxtrect"))[0];
             Assert.True(((LabelasButton)Field(Game, "ok")).rect.Intersects(row));
-            Touch(row, 2);
+            Touch(row, 3);
 
             Assert.True(((EditField)Field(Game, "eingabe")).Visible);
             Assert.Equal(0, Field(Game, "vn"));
             Assert.Equal(0, Field(Game, "comboCursor"));
+            LoadKeyboardLayout("00000409", 1);
+        }
+
+        [DllImport("libX11.so.6")]
+        private static extern IntPtr XOpenDisplay(IntPtr name);
+        [DllImport("libX11.so.6")]
+        private static extern int XSync(IntPtr display, bool discard);
+        [DllImport("libX11.so.6")]
+        private static extern int XCloseDisplay(IntPtr display);
+        [DllImport("libXtst.so.6")]
+        private static extern int XTestFakeButtonEvent(IntPtr display, uint button, bool press, nuint delay);
+
+        /// <summary>A left-button press at the middle of the rectangle on the display, held
+        /// through these frames, then released for one frame. SDL reads the button anew only after
+        /// the pointer is placed, so it is placed after each change.</summary>
+        private void Click(Rectangle r, int frames = 1)
+        {
+            IntPtr display = XOpenDisplay(IntPtr.Zero);
+            foreach (bool press in new[] { true, false })
+            {
+                XTestFakeButtonEvent(display, 1, press, 0);
+                XSync(display, false);
+                Mouse.SetPosition(r.Center.X, r.Center.Y);
+                Frames(press ? frames : 1);
+            }
+            XCloseDisplay(display);
+        }
+
+        [Fact]
+        public void HeldMouseClickChoosingALayoutOverOkKeepsTheAnswerOpen()
+        {
+            Unicode(FiveLayouts);
+            Start();
+            Frames(1, Keys.Space);
+            Frames(1);
+            Type("Hau");
+            CpCombo combo = (CpCombo)Field(Game, "cpcombo");
+            Click(combo.rect);                                          // opens the list
+            Click(((Rectangle[])Field(combo, "combotxtrect"))[0], 4);   // Deutsch, under OK
+            Frames(2);
+
+            Assert.True(((EditField)Field(Game, "eingabe")).Visible);
+            Assert.Equal(0, Field(Game, "vn"));
+            Assert.Equal((IntPtr)0x04070407, GetKeyboardLayout(0));
+            Click(((LabelasButton)Field(Game, "ok")).rect);            // the list closed, OK answers
+            Frames(1);
+            Assert.Equal(1, Field(Game, "vn"));
             LoadKeyboardLayout("00000409", 1);
         }
 

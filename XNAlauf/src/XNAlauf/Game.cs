@@ -154,6 +154,7 @@ namespace XNAlauf
         private bool rgedrueckt;
         private bool lgedrueckt;
         private bool okclicked;
+        private bool comboclicked;
         private bool okpressed;
         private bool showLicence;
 
@@ -288,6 +289,8 @@ namespace XNAlauf
                     graphics.GraphicsDevice.DisplayMode.Height - yScal(15) - yScal(20), yScal(20), yScal(30), yScal(2), lauf.isTouch);
                 cpcombo.Cursor = comboCursor;
                 cpcombo.Visible = false;
+                // Drawn after OK, so the open list can be read where it lies over OK.
+                cpcombo.DrawOrder = 1;
                 lauf.Components.Add(cpcombo);
             }
 
@@ -900,13 +903,18 @@ namespace XNAlauf
                 }
                 else
                 {
-                    // A click on the open keyboard list, which may lie over OK, is the list's.
-                    if (ok.Visible && ok.rect.Contains(new Point(mouse_x, mouse_y)) && istouch && !(isunicode && cpcombo.Pressed))
+                    // A click on the open keyboard list, which may lie over OK, is the list's: a mouse
+                    // press until the button is released, a touch until it is moved away like the others.
+                    if (isunicode && cpcombo.Pressed && clicked) { comboclicked = true; }
+                    else if (comboclicked && istouch) { comboclicked = false; Mouse.SetPosition(0, 0); mouse_x = 0; mouse_y = 0; }
+                    else if (mousestate.LeftButton == ButtonState.Released) { comboclicked = false; }
+
+                    if (ok.Visible && ok.rect.Contains(new Point(mouse_x, mouse_y)) && istouch && !comboclicked)
                     {
                         okpressed = true;
                         Mouse.SetPosition(0, 0);
                     }
-                    else if (ok.Visible && ok.rect.Contains(new Point(mouse_x, mouse_y)) && clicked && !(isunicode && cpcombo.Pressed))
+                    else if (ok.Visible && ok.rect.Contains(new Point(mouse_x, mouse_y)) && clicked && !comboclicked)
                     {
                         clicked = false;
                         okclicked = true;
