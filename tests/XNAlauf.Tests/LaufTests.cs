@@ -340,8 +340,7 @@ namespace XNAlauf.Tests
             {
                 XTestFakeButtonEvent(display, 1, press, 0);
                 XSync(display, false);
-                Mouse.SetPosition(r.Center.X, r.Center.Y);
-                Frames(press ? frames : 1);
+                Touch(r, press ? frames : 1);
             }
             XCloseDisplay(display);
         }
